@@ -1,0 +1,19 @@
+using Oblatix.ManicTime.Common;
+using Oblatix.ManicTime.Common.Entities.Projects;
+using Oblatix.ManicTime.Common.Tags;
+using Oblatix.ManicTime.Tags;
+using Oblatix.ManicTime.Tracking.Tagging;
+using Newtonsoft.Json;
+
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Server
+{
+   /// <summary>
+   /// None is 0, so a missing or zero value reads as None.
+   /// </summary>
+   public enum ApproveServerTagsType
+   {
+      None,
+      Warn,
+      Strict
+   }
+}

@@ -1,0 +1,38 @@
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
+{
+    public partial class SourceDatabaseReader
+    {
+        /// <summary>
+        /// Iterator method: nothing runs until the first MoveNext, and the connection stays open
+        /// until enumeration finishes or the enumerator is disposed.
+        /// </summary>
+        public IEnumerable<SourceFreshBooksDailyTimeEntryPerProjectDocument>
+            QueryFreshBooksDailyTimeEntryPerProjectDocuments(CancellationToken cancellationToken)
+        {
+            // Cancellation is checked once, when enumeration starts, not between rows.
+            cancellationToken.ThrowIfCancellationRequested();
+            using (DisposableFactory.Create("QueryFreshBooksDailyTimeEntryPerProjectDocuments", null))
+            using (var connection = OpenConnection(cancellationToken))
+            {
+                var query = "SELECT Date , Project , IsConnected FROM FreshBooksDailyTimeEntryPerProjectDocuments";
+                // The query takes no parameters, so an empty set is passed.
+                foreach (var values in connection.Query(query, Array.Empty<KeyValuePair<string, object>>()))
+                {
+                    // The first column is parsed as JSON into the document, and the next two
+                    // columns are copied in as strings.
+                    var document = JsonConvert.DeserializeObject<SourceFreshBooksDailyTimeEntryPerProjectDocument>(
+                        Convert.ToString(values[0], null), JsonSettingsProvider.GetSettings());
+                    document.DocumentId = Convert.ToString(values[1], null);
+                    document.Key = Convert.ToString(values[2], null);
+                    yield return document;
+                }
+            }
+        }
+    }
+}

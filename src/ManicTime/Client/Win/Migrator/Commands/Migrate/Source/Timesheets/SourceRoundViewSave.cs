@@ -1,0 +1,19 @@
+using Oblatix.ManicTime.Shared.TimeSheet;
+
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Timesheets
+{
+    /// <summary>
+    /// Rounding settings of a saved timesheet view, read as stored by the older client; nothing
+    /// here validates them.
+    /// </summary>
+    public class SourceRoundViewSave
+    {
+        public bool EnableRounding { get; set; }
+
+        public int RoundingPrecision { get; set; }
+
+        public RoundingOption RoundingOption { get; set; }
+
+        public bool NeverRoundToZero { get; set; }
+    }
+}

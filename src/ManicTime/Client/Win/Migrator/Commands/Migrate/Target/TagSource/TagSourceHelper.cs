@@ -1,0 +1,110 @@
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
+using Newtonsoft.Json;
+using System.Collections.Generic;
+using System.Dynamic;
+using System.Linq;
+using System.Threading;
+
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
+{
+	public static class TagSourceHelper
+	{
+		public static System.Tuple<int, TagSourceInstanceDocument>[] CreateTagSourceInstanceDocuments(SourceDatabaseReader sourceDatabaseReader, MigrationInfo migrationInfo, CancellationToken cancellationToken)
+		{
+			// The filter is lazy, so the handlers run only when ToArray below enumerates the
+			// sequence.
+			IEnumerable<SourceTagSourceInstanceDocument> sourceTagSourceInstanceDocuments = sourceDatabaseReader.GetSourceTagSourceInstanceDocuments(cancellationToken).WhereNotDeleted(sourceDatabaseReader, migrationInfo, cancellationToken);
+			// Each result pairs the source Id with the new document so callers can build the
+			// old-to-new id map used for the cache documents.
+			return sourceTagSourceInstanceDocuments.Select((SourceTagSourceInstanceDocument s) => new System.Tuple<int, TagSourceInstanceDocument>(s.Id, TagSourceHelper.CreateTagSourceInstanceDocument(s))).ToArray();
+		}
+
+		/// <summary>
+		/// The map keys are source instance ids and its values are the ids given to the migrated
+		/// caches.
+		/// </summary>
+		public static TagCombinationListDto[] CreateTagSourceInstanceCacheDocuments(SourceDatabaseReader sourceDatabaseReader, Dictionary<int, int> migratedTagSourceInstanceIdMap, CancellationToken cancellationToken)
+		{
+			SourceTagSourceInstanceCacheDocument[] sourceDocuments = sourceDatabaseReader.GetSourceTagSourceInstanceCacheDocuments(cancellationToken).ToArray();
+			IEnumerable<TagCombinationListDto> tagCombinationListDtos = migratedTagSourceInstanceIdMap.Select(delegate (KeyValuePair<int, int> m)
+			{
+				// A linear scan for each mapped id; with n caches and m ids this is n*m
+				// comparisons. The first document with a matching Id wins if ids repeat.
+				SourceTagSourceInstanceCacheDocument tagSourceInstanceCacheDocument = sourceDocuments.FirstOrDefault((SourceTagSourceInstanceCacheDocument s) => s.Id == m.Key);
+				return TagSourceHelper.CreateTagSourceInstanceCacheDocument(tagSourceInstanceCacheDocument, m.Value);
+			}).ToArray();
+			// Source ids in the map that have no cache document produce null and are dropped here,
+			// so the result can be shorter than the map and never contains nulls.
+			return tagCombinationListDtos.Where((TagCombinationListDto s) => s != null).ToArray();
+		}
+
+		/// <summary>
+		/// Calendar and browser-address sources pass through their handlers first; a handler
+		/// returning null removes that source from the migration. Every other entity type is
+		/// yielded unchanged, and the source order is kept.
+		/// </summary>
+		private static IEnumerable<SourceTagSourceInstanceDocument> WhereNotDeleted(this IEnumerable<SourceTagSourceInstanceDocument> sourceEntities, SourceDatabaseReader sourceReader, MigrationInfo migrationInfo, CancellationToken cancellationToken)
+		{
+			using (IEnumerator<SourceTagSourceInstanceDocument> enumerator = sourceEntities.GetEnumerator())
+			{
+				while (enumerator.MoveNext())
+				{
+					SourceTagSourceInstanceDocument sourceEntity = enumerator.Current;
+					string entityType = sourceEntity.EntityType;
+					SourceTagSourceInstanceDocument sourceTagSourceInstanceDocument;
+					if (entityType == "CalendarEventTagSource")
+					{
+						sourceTagSourceInstanceDocument = sourceEntity.HandleCalendarEventTagSource(migrationInfo);
+					}
+					else if (entityType == "BrowserUrlTagSource")
+					{
+						sourceTagSourceInstanceDocument = sourceEntity.HandleBrowserUrlTagSource(sourceReader, cancellationToken);
+					}
+					else
+					{
+						sourceTagSourceInstanceDocument = sourceEntity;
+					}
+					SourceTagSourceInstanceDocument sourceTagSourceInstanceDocument2 = sourceTagSourceInstanceDocument;
+					if (sourceTagSourceInstanceDocument2 != null)
+					{
+						yield return sourceTagSourceInstanceDocument2;
+					}
+				}
+			}
+		}
+
+		private static TagSourceInstanceDocument CreateTagSourceInstanceDocument(SourceTagSourceInstanceDocument s)
+		{
+			TagSourceInstanceDocument tagSourceInstanceDocument = new TagSourceInstanceDocument();
+			tagSourceInstanceDocument.EntityType = s.EntityType;
+			tagSourceInstanceDocument.RevisionId = s.RevisionId;
+			// The source ClientTimestamp is carried over as the target ClientVersion.
+			tagSourceInstanceDocument.ClientVersion = s.ClientTimestamp;
+			tagSourceInstanceDocument.ClientId = s.ClientId;
+			TagSourceInstanceDocument tagSourceInstanceDocument2 = tagSourceInstanceDocument;
+			string text = s.Metadata;
+			// A null Metadata is replaced with an empty string before it is deserialized.
+			if ((text == null ? 0 : 1) == 0)
+			{
+				text = string.Empty;
+			}
+			tagSourceInstanceDocument2.Metadata = JsonConvert.DeserializeObject<ExpandoObject>(text, JsonSettingsProvider.GetSettings());
+			return tagSourceInstanceDocument;
+		}
+
+		private static TagCombinationListDto CreateTagSourceInstanceCacheDocument(SourceTagSourceInstanceCacheDocument sourceEntity, int targetId)
+		{
+			if ((sourceEntity == null ? 0 : 1) == 0)
+			{
+				return null;
+			}
+			return new TagCombinationListDto
+			{
+				Id = targetId,
+				TagSourceCombinationJsonItems = sourceEntity.CacheData.Select((SourceTagSourceItem s) => new TagCombinationDto(s.TagSourceId, s.JsonValue)).ToArray(),
+				TagListHashCode = sourceEntity.TagListHashCode
+			};
+		}
+	}
+}

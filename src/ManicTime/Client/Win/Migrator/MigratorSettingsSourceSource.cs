@@ -1,0 +1,22 @@
+using System.Threading;
+using System.Threading.Tasks;
+using Finkit.ManicTime.Shared;
+using Finkit.ManicTime.Shared.AppSettings;
+
+namespace ManicTime.Client.Win.Migrator
+{
+    public class MigratorSettingsSourceSource : MemorySettingsSource, IDynamicSettingsSourceUpdater
+    {
+        public MigratorSettingsSourceSource(DynamicSettings settings)
+            : base(settings)
+        {
+        }
+        public Task UpdateAsync(DynamicSettings settings, CancellationToken cancellationToken)
+        {
+            // Every update forces the in-memory settings to count as defaults.
+            settings.ForceAsDefault = true;
+            return Task.FromResult(true);
+        }
+
+    }
+}

@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Shared.Storage.Timesheets;
+using ManicTime.Client.Win.Migrator.Commands.Migrate;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Timesheets;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core;
+
+internal static class TimesheetMigrator
+{
+    /// <summary>
+    /// Loads every source timesheet eagerly; each is converted independently.
+    /// </summary>
+    public static Timesheet[] ConvertTimesheets(SourceDatabaseReader sourceDatabaseReader, MigrationInfo migrationInfo, CancellationToken cancellationToken)
+    {
+        return sourceDatabaseReader.LoadTimeSheets(cancellationToken)
+            .Select(sourceTimeSheet => Migrate(sourceTimeSheet, migrationInfo))
+            .ToArray();
+    }
+
+    private static Timesheet Migrate(SourceTimeSheet sourceTimeSheet, MigrationInfo migrationInfo)
+    {
+        var target = new Timesheet();
+
+        SourceDateRangeViewSave sourceTimeSheetDate = sourceTimeSheet.DateRange;
+        SourceDateRangeType? rangeType = sourceTimeSheetDate?.Type;
+        int? rangeTypeValue = (int?) rangeType;
+
+        // A missing date range is stored as -1, outside the range of enum values.
+        target.DateRangeType = rangeTypeValue ?? -1;
+
+        // Null when there is no date range, rather than an empty string.
+        target.StartDate = sourceTimeSheetDate?.Start.ToString();
+        target.EndDate = sourceTimeSheetDate?.End.ToString();
+
+        target.State = (int) sourceTimeSheet.State;
+        target.RoundingType = sourceTimeSheet.Round.Type;
+        target.RoundingValue = sourceTimeSheet.Round.Value;
+        // Days are joined with ";", for example 1, 3 and 5 become "1;3;5".
+        target.RoundingDays = string.Join<int>(";", sourceTimeSheet.Round.Days);
+        target.Tags = string.Join(";", GetIds(sourceTimeSheet.Filter.Tags, migrationInfo));
+
+        target.Over24h = sourceTimeSheet.Players.Over24h;
+        target.IsTagsVisible = sourceTimeSheet.Players.IsTagsVisible;
+        target.WarningType = (int) sourceTimeSheet.Players.WarningType;
+        target.WarningDuration = sourceTimeSheet.Players.WarningDuration;
+
+        target.AverageByDate = sourceTimeSheet.AverageByDate;
+        // The target stores the inverse flag, so a disabled warning becomes false.
+        target.IsWarningCurrent = !sourceTimeSheet.IsWarningDisabled;
+        target.AverageByType = sourceTimeSheet.AverageByType;
+        target.AverageByMultiWeek = sourceTimeSheet.AverageByMultiWeek;
+        target.IsDeleted = false;
+
+        return target;
+    }
+
+    private static IEnumerable<string> GetIds(string[] items, MigrationInfo migrationInfo)
+    {
+        foreach (string name in items)
+        {
+            // Tags that neither form can remap are silently left out, so the joined list may be
+            // shorter than the source list.
+            if (TryMigratePath(name, migrationInfo, out string newId) || TryMigrateId(name, migrationInfo, out newId))
+            {
+                yield return newId;
+            }
+        }
+    }
+
+    private static bool TryMigratePath(string path, MigrationInfo migrationInfo, out string newPath)
+    {
+        newPath = null;
+
+        // Only references of the exact form "number/name" are handled here; anything else falls
+        // through to TryMigrateId.
+        if (!path.Contains('/'))
+        {
+            return false;
+        }
+
+        string[] items = path.Split('/');
+        if (items.Length != 2)
+        {
+            return false;
+        }
+
+        if (!Int32.TryParse(items[0], out int currentSystemId))
+        {
+            return false;
+        }
+
+        // The leading number must be a known system id; unknown ids leave the reference unmapped.
+        if (!migrationInfo.SystemTimelineIds.TryGetValue(currentSystemId, out string systemTimelineId))
+        {
+            return false;
+        }
+
+        string timelineName = items[1];
+        newPath = timelineName;
+
+        // A name that already matches a known timeline is dropped rather than kept in bare form,
+        // since newPath is returned with false.
+        if (migrationInfo.Timelines.Values.Any(x => x.Name == timelineName))
+        {
+            return false;
+        }
+
+        newPath = StringResourceLoader.LookupString(12572) + systemTimelineId + StringResourceLoader.LookupString(12568) + newPath;
+        return true;
+    }
+
+    private static bool TryMigrateId(string path, MigrationInfo migrationInfo, out string newPath)
+    {
+        newPath = null;
+
+        // Only a bare integer that is a key in Timelines is remapped.
+        if (!Int32.TryParse(path, out int currentSystemID) || !migrationInfo.Timelines.ContainsKey(currentSystemID))
+        {
+            return false;
+        }
+
+        ViewTimeline viewTimeline = migrationInfo.Timelines[currentSystemID];
+
+        // The prefix depends on the timeline type: one type keys by SystemId, another by Name, and
+        // every other type by Id.
+        if (viewTimeline.TimelineType == StringResourceLoader.LookupString(13165))
+        {
+            newPath = StringResourceLoader.LookupString(12570) + viewTimeline.SystemId;
+        }
+        else if (viewTimeline.TimelineType == StringResourceLoader.LookupString(12550))
+        {
+            newPath = StringResourceLoader.LookupString(16112) + viewTimeline.Name;
+        }
+        else
+        {
+            newPath = StringResourceLoader.LookupString(12572) + viewTimeline.Id;
+        }
+
+        return true;
+    }
+}
