@@ -12,8 +12,7 @@ internal partial class MigrationStartupService : IStartupService
         await this.PrepareSourceDatabaseAsync(cancellationToken).ConfigureAwait(false);
         await this.LoadMigrationInfoAsync(migration, cancellationToken).ConfigureAwait(false);
         await this.GetSourceTimelinesAsync(migration, cancellationToken).ConfigureAwait(false);
-        await this.MigrateTimelinesAsync(migration, cancellationToken).ConfigureAwait(false);
-        await this.MigrateTargetAsync(migration, cancellationToken).ConfigureAwait(false);
+        await this.MigrateAsync(migration, cancellationToken).ConfigureAwait(false);
         // Reached only when every step above finishes without throwing, so a failed or cancelled
         // step leaves the migration unmarked.
         MigrationStatus.SetCompleted(true);

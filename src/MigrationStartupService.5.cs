@@ -10,7 +10,7 @@ using Shared.Storage.Timesheets;
 internal partial class MigrationStartupService : IStartupService
 {
     /// <summary>
-    /// Runs the five migration steps one after another; each step finishes before the next starts,
+    /// Runs the migration steps one after another; each step finishes before the next starts,
     /// and an exception from any step stops the rest from running.
     /// </summary>
     private async Task MigrateAsync(
@@ -24,6 +24,11 @@ internal partial class MigrationStartupService : IStartupService
         await MigrateStatisticsAsync(cancellation).ConfigureAwait(false);
         await MigrateTimesheetsAsync(info, cancellation).ConfigureAwait(false);
         await MigrateLastTagsAsync(cancellation).ConfigureAwait(false);
+        await MigrateRecentSearches(info, cancellation).ConfigureAwait(false);
+        await MigrateQuickBooksSettings(cancellation).ConfigureAwait(false);
+        await MigrateSettings(info, cancellation).ConfigureAwait(false);
+        await MigrateTagSources(info, cancellation).ConfigureAwait(false);
+        await MigrateTagShortcutsAndPinnedTags(cancellation).ConfigureAwait(false);
     }
 
     private async Task MigrateStatisticsAsync(CancellationToken cancellation)
