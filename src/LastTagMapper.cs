@@ -12,7 +12,7 @@ internal class LastTagMapper
 {
     public static LastActiveTagController GetLastActiveTag(SourceDatabaseReader reader, CancellationToken token)
     {
-        var source = SourceLastActiveTagController.FromSourceDatabaseReader(reader, token);
+        var source = reader.GetLastActiveTagController(token);
         // A missing source entry yields null rather than an empty target, so callers can tell
         // "nothing to migrate" apart from empty state.
         if (source == null) return null;
@@ -21,14 +21,14 @@ internal class LastTagMapper
 
     public static LastStopwatchTag GetLastStopwatchTag(SourceDatabaseReader reader, CancellationToken token)
     {
-        var source = SourceLastStopwatchTag.FromSourceDatabaseReader(reader, token);
+        var source = reader.GetLastStopwatchTag(token);
         if (source == null) return null;
         return new LastStopwatchTag(source.Tags, source.Notes);
     }
 
     public static LastTimerDurations GetLastTimerDurations(SourceDatabaseReader reader, CancellationToken token)
     {
-        var source = SourceLastTimerDurations.FromSourceDatabaseReader(reader, token);
+        var source = reader.GetLastTimerDurations(token);
         if (source == null) return null;
         var durations = source.Durations();
         // Each source duration becomes its own key/value pair, keeping source order; an empty
@@ -38,7 +38,7 @@ internal class LastTagMapper
 
     public static LastPomodoroTag GetLastPomodoroTag(SourceDatabaseReader reader, CancellationToken token)
     {
-        var source = SourceLastPomodoroTag.FromSourceDatabaseReader(reader, token);
+        var source = reader.GetLastPomodoroTag(token);
         if (source == null) return null;
         // Break and work timers are carried separately, each keeping its typed JSON with its timer
         // state.

@@ -50,7 +50,7 @@ internal partial class MigrationStartupService : IStartupService
       context.GroupLists = new Dictionary<int, SourceGroupList>();
       if (groupListIds.Any<int>())
       {
-        Oblatix.ManicTime.Shared.Helpers.EnumerableHelper.Each<SourceGroupList>(this.sourceReader.SelectGroupLists(groupListIds, cancellationToken), context.AddGroupList);
+        Oblatix.ManicTime.Shared.Helpers.EnumerableHelper.Each<SourceGroupList>(this.sourceReader.GetGroupLists(groupListIds, cancellationToken), context.AddGroupList);
         // Ids asked for but not returned by the reader are logged and then skipped when changes
         // are built.
         int[] missingGroupListIds = groupListIds.Where<int>(context.IsGroupListMissing).ToArray<int>();
@@ -71,7 +71,7 @@ internal partial class MigrationStartupService : IStartupService
       context.Groups = new Dictionary<int, SourceGroup>();
       if (groupIds.Any<int>())
       {
-        Oblatix.ManicTime.Shared.Helpers.EnumerableHelper.Each<SourceGroup>(this.sourceReader.SelectGroups(groupIds, cancellationToken), context.AddGroup);
+        Oblatix.ManicTime.Shared.Helpers.EnumerableHelper.Each<SourceGroup>(this.sourceReader.GetGroups(groupIds, cancellationToken), context.AddGroup);
         int[] missingGroupIds = groupIds.Where<int>(context.IsGroupMissing).ToArray<int>();
         if (missingGroupIds.Any<int>())
           Logger.Log(MessageFactory.Create(ConnectionSettingFormatter.Format(StringResourceLoader.LookupString(13281), string.Join<int>(StringResourceLoader.LookupString(13298), missingGroupIds), StringResourceLoader.LookupString(13309))));
@@ -89,7 +89,7 @@ internal partial class MigrationStartupService : IStartupService
       context.Folders = new Dictionary<int, SourceFolder>();
       if (folderIds.Any<int>())
       {
-        Oblatix.ManicTime.Shared.Helpers.EnumerableHelper.Each<SourceFolder>(this.sourceReader.SelectFolders(folderIds, cancellationToken), context.AddFolder);
+        Oblatix.ManicTime.Shared.Helpers.EnumerableHelper.Each<SourceFolder>(this.sourceReader.GetFolders(folderIds, cancellationToken), context.AddFolder);
         int[] missingFolderIds = folderIds.Where<int>(context.IsFolderMissing).ToArray<int>();
         if (missingFolderIds.Any<int>())
           Logger.Log(MessageFactory.Create(ConnectionSettingFormatter.Format(StringResourceLoader.LookupString(12809), string.Join<int>(StringResourceLoader.LookupString(13298), missingFolderIds), StringResourceLoader.LookupString(13309))));
@@ -120,7 +120,7 @@ internal partial class MigrationStartupService : IStartupService
           continue;
         // Activity ids are remapped only for the application schema; other schemas still get the
         // change but record no mapping.
-        activityRemapping[activity.Id] = change.ValueNo;
+        activityRemapping[activity.ActivityId] = change.ValueNo;
       }
       return changes.ToArray();
     }
@@ -162,16 +162,16 @@ internal partial class MigrationStartupService : IStartupService
         int existingValueNo = groupListKeyRemapping[key];
         // Removing the list makes a later activity with the same id take the remapping path
         // instead of writing it again.
-        groupLists.Remove(groupList.Id);
-        groupListRemapping[groupList.Id] = existingValueNo;
+        groupLists.Remove(groupList.GroupListId);
+        groupListRemapping[groupList.GroupListId] = existingValueNo;
         return true;
       }
       sequence = sequence.Next();
       Change change = new Change(sequence, EntityTypes.GroupList, ++lastValueNo, values);
       changes.Add(change);
       groupListKeyRemapping[key] = change.ValueNo;
-      groupLists.Remove(groupList.Id);
-      groupListRemapping[groupList.Id] = change.ValueNo;
+      groupLists.Remove(groupList.GroupListId);
+      groupListRemapping[groupList.GroupListId] = change.ValueNo;
       return true;
     }
 
@@ -192,8 +192,8 @@ internal partial class MigrationStartupService : IStartupService
       Change change = new Change(sequence, EntityTypes.Folder, ++lastValueNo, CreateFolderValues(timelineKey, folder));
       changes.Add(change);
       // Removing the folder after writing it keeps it from being written twice.
-      folders.Remove(folder.Id);
-      folderRemapping[folder.Id] = change.ValueNo;
+      folders.Remove(folder.FolderId);
+      folderRemapping[folder.FolderId] = change.ValueNo;
       return true;
     }
 

@@ -1,6 +1,6 @@
 using System.Threading;
 using System.Threading.Tasks;
-using Finkit.ManicTime.Shared.StartupServices;
+using Oblatix.ManicTime.Shared.StartupServices;
 using ManicTime.Client.Win.Migrator.Commands.Migrate;
 
 internal partial class MigrationStartupService : IStartupService
@@ -34,19 +34,19 @@ internal partial class MigrationStartupService : IStartupService
                 return;
             }
 
-            var isLocationStored = sourceSettings.IsLocationStored;
+            var isLocationStored = sourceSettings.IsDefaultInstanceName;
             // The location is stored only when it is non-empty and either explicitly marked as not
             // yet stored, or its stored flag is unknown and it equals the current default
             // location.
-            var storeLocation = !string.IsNullOrEmpty(sourceSettings.Location)
+            var storeLocation = !string.IsNullOrEmpty(sourceSettings.InstanceName)
                 && (isLocationStored == false
-                    || (!isLocationStored.HasValue && sourceSettings.Location == DatabaseLocations.Current.DefaultLocation));
+                    || (!isLocationStored.HasValue && sourceSettings.InstanceName == DatabaseLocations.Current.DefaultLocation));
 
             if (storeLocation)
             {
                 using (var updater = await this.globalAppSettings.GetUpdaterAsync(cancellationToken).ConfigureAwait(false))
                 {
-                    updater.SetValue(StringResourceLoader.LookupString(13174), sourceSettings.Location);
+                    updater.SetValue(StringResourceLoader.LookupString(13174), sourceSettings.InstanceName);
                     await updater.SaveAsync(cancellationToken).ConfigureAwait(false);
                 }
             }
@@ -55,7 +55,7 @@ internal partial class MigrationStartupService : IStartupService
             // returns; an exception leaves it uncommitted when the using block disposes it.
             using (var transaction = await this.targetDatabase.BeginTransactionAsync(cancellationToken).ConfigureAwait(false))
             {
-                await this.databaseImporter.ImportAsync(transaction, sourceSettings.DatabaseFile, cancellationToken).ConfigureAwait(false);
+                await this.databaseImporter.ImportAsync(transaction, sourceSettings.DatabaseId, cancellationToken).ConfigureAwait(false);
                 transaction.Commit();
             }
         }

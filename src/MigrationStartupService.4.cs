@@ -85,7 +85,7 @@ internal partial class MigrationStartupService : IStartupService
 	}
 
 	[StructLayout(LayoutKind.Auto)]
-	private partial struct TimelineMigrationStateMachine : IAsyncStateMachine
+	private partial struct TimelineMigrationStateMachine
 	{
 		public int state;
 
@@ -144,7 +144,7 @@ internal partial class MigrationStartupService : IStartupService
 		private ConfiguredTaskAwaitable.ConfiguredTaskAwaiter awaiter;
 
 		[DebuggerHidden]
-		void IAsyncStateMachine.SetStateMachine(IAsyncStateMachine stateMachine)
+		public void SetStateMachine(IAsyncStateMachine stateMachine)
 		{
 			builder.SetStateMachine(stateMachine);
 		}
@@ -217,7 +217,7 @@ internal partial class MigrationStartupService : IStartupService
 	}
 
 	[StructLayout(LayoutKind.Auto)]
-	private partial struct ChangeLogMigrationStateMachine : IAsyncStateMachine
+	private partial struct ChangeLogMigrationStateMachine
 	{
 		public int state;
 

@@ -39,7 +39,7 @@ internal partial class MigrationStartupService : IStartupService
         {
             Logger.Info(LogMessage.Create(StringResourceLoader.LookupString(12347)));
             // All groups are read into an array before any is saved; an empty array saves nothing.
-            StatisticsGroupDto[] groups = sourceReader.ReadStatisticsGroups(cancellation);
+            StatisticsGroupDto[] groups = StatisticsMigrator.ConvertStatisticsGroups(sourceReader, cancellation);
             foreach (StatisticsGroupDto group in groups)
                 await statisticsTarget.SaveAsync(group, cancellation).ConfigureAwait(false);
         }
@@ -53,7 +53,7 @@ internal partial class MigrationStartupService : IStartupService
         {
             Logger.Info(LogMessage.Create(StringResourceLoader.LookupString(12289)));
             // Unlike statistics, timesheet reading takes the migration info.
-            Timesheet[] timesheets = sourceReader.ReadTimesheets(info, cancellation);
+            Timesheet[] timesheets = TimesheetMigrator.ConvertTimesheets(sourceReader, info, cancellation);
             foreach (Timesheet timesheet in timesheets)
                 await timesheetTarget.SaveAsync(timesheet, cancellation).ConfigureAwait(false);
         }
@@ -67,21 +67,21 @@ internal partial class MigrationStartupService : IStartupService
 
             // Each of the four kinds of tag is optional: a null result skips only that save, and
             // the remaining kinds are still read and saved.
-            LastActiveTagController lastActiveTag = sourceReader.ReadLastActiveTag(cancellation);
+            LastActiveTagController lastActiveTag = LastTagMapper.GetLastActiveTag(sourceReader, cancellation);
             if (lastActiveTag != null)
-                await activeTagTarget.SaveAsync(lastActiveTag, cancellation).ConfigureAwait(false);
+                await activeTagTarget.UpdateLastActiveTagControllerAsync(lastActiveTag, cancellation).ConfigureAwait(false);
 
-            LastStopwatchTag lastStopwatchTag = sourceReader.ReadLastStopwatchTag(cancellation);
+            LastStopwatchTag lastStopwatchTag = LastTagMapper.GetLastStopwatchTag(sourceReader, cancellation);
             if (lastStopwatchTag != null)
-                await activeTagTarget.SaveAsync(lastStopwatchTag, cancellation).ConfigureAwait(false);
+                await activeTagTarget.UpdateLastStopwatchTagAsync(lastStopwatchTag, cancellation).ConfigureAwait(false);
 
-            LastTimerDurations lastTimerDurations = sourceReader.ReadLastTimerDurations(cancellation);
+            LastTimerDurations lastTimerDurations = LastTagMapper.GetLastTimerDurations(sourceReader, cancellation);
             if (lastTimerDurations != null)
-                await activeTagTarget.SaveAsync(lastTimerDurations, cancellation).ConfigureAwait(false);
+                await activeTagTarget.UpdateLastTimerDurationsAsync(lastTimerDurations, cancellation).ConfigureAwait(false);
 
-            LastPomodoroTag lastPomodoroTag = sourceReader.ReadLastPomodoroTag(cancellation);
+            LastPomodoroTag lastPomodoroTag = LastTagMapper.GetLastPomodoroTag(sourceReader, cancellation);
             if (lastPomodoroTag != null)
-                await activeTagTarget.SaveAsync(lastPomodoroTag, cancellation).ConfigureAwait(false);
+                await activeTagTarget.UpdateLastPomodoroTagAsync(lastPomodoroTag, cancellation).ConfigureAwait(false);
         }
     }
 }

@@ -1,9 +1,10 @@
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Finkit.ManicTime.Shared;
-using Finkit.ManicTime.Shared.StartupServices;
+using Oblatix.ManicTime.Shared;
+using Oblatix.ManicTime.Shared.StartupServices;
 using ManicTime.Client.Win.Migrator.Commands.Migrate;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
 
 internal partial class MigrationStartupService : IStartupService
 {
@@ -14,11 +15,11 @@ internal partial class MigrationStartupService : IStartupService
         using (Logger.Operation(StringResourceLoader.LookupString(12737)))
         {
             Logger.Info(StringResourceLoader.LookupString(12732));
-            var recentSearches = sourceReader.ReadRecentSearches(migrationInfo, ct);
+            var recentSearches = RecentSearchMapper.GetRecentSearches(sourceReader, migrationInfo, ct);
             // A null result means there is nothing to carry over, so nothing is saved.
             if (recentSearches == null)
                 return;
-            await recentSearchStorage.Save(recentSearches, ct).ConfigureAwait(false);
+            await recentSearchStorage.SaveAsync(recentSearches, ct).ConfigureAwait(false);
         }
     }
 
@@ -27,12 +28,12 @@ internal partial class MigrationStartupService : IStartupService
         using (Logger.Operation(StringResourceLoader.LookupString(12689)))
         {
             Logger.Info(StringResourceLoader.LookupString(12680));
-            var quickBooksSettings = sourceReader.ReadQuickBooksSettings(ct);
+            var quickBooksSettings = QuickBooksSettingsBuilder.BuildSettings(sourceReader, ct);
             // Casting to object makes this a reference null check, bypassing any overloaded
             // equality operator on the settings type.
             if ((object)quickBooksSettings == null)
                 return;
-            await quickBooksSettingsStorage.Save(quickBooksSettings, ct).ConfigureAwait(false);
+            await quickBooksSettingsStorage.SaveAsync(quickBooksSettings, ct).ConfigureAwait(false);
         }
     }
 
@@ -48,6 +49,8 @@ internal partial class MigrationStartupService : IStartupService
             FixSettingsTextStyle(ref settings, ct);
             FixSettingsMainWindowSizes(ref settings, ct);
             FixFirstDayOfTimeSheetWeekAndWeekOffset(ref settings, ct);
+            UpdateSettingsVersion(ref settings, ct);
+            ImportServerSettings(migrationInfo, ref settings, ct);
             await settingsStorage.Save(settings, ct).ConfigureAwait(false);
         }
     }
@@ -61,21 +64,21 @@ internal partial class MigrationStartupService : IStartupService
         using (Logger.Operation(StringResourceLoader.LookupString(12596)))
         {
             Logger.Info(StringResourceLoader.LookupString(12603));
-            var documents = sourceReader.ReadTagSources(migrationInfo, ct);
+            var documents = TagSourceHelper.CreateTagSourceInstanceDocuments(sourceReader, migrationInfo, ct);
             var idMap = new Dictionary<int, int>();
             foreach (var document in documents)
             {
                 var currentId = document.Item1;
                 var tagSource = document.Item2;
-                var savedTagSource = await tagSourceStorage.Save(tagSource, ct).ConfigureAwait(false);
+                var savedTagSource = await tagSourceStorage.SaveAsync(tagSource, ct).ConfigureAwait(false);
                 // Maps the old id to the id assigned on save. Add throws if the source yields the
                 // same old id twice.
-                idMap.Add(currentId, savedTagSource.Id);
+                idMap.Add(currentId, savedTagSource.TagSourceInstanceId);
             }
 
-            var tagCombinations = sourceReader.ReadTagCombinations(idMap, ct);
+            var tagCombinations = TagSourceHelper.CreateTagSourceInstanceCacheDocuments(sourceReader, idMap, ct);
             foreach (var tagCombination in tagCombinations)
-                await tagCombinationStorage.Save(tagCombination, ct).ConfigureAwait(false);
+                await tagCombinationStorage.SaveTagCombinationListAsync(tagCombination, ct).ConfigureAwait(false);
         }
     }
 

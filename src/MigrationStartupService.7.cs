@@ -5,26 +5,16 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Finkit.ManicTime.Services.Push.Common.WebSockets;
-using Finkit.ManicTime.Shared.Debugging;
-using Finkit.ManicTime.Shared.Utilities;
-using ManicTime.Client.Win.Documents.Common;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core;
 using ManicTime.Client.Win.Migrator.Infrastructure;
 using Newtonsoft.Json;
 using Shared.Storage.Databases;
-using Shared.Storage.Databases.Initialization;
 using Shared.Storage.Timelines.ChangeLogs;
 
 using Autofac;
 
-using Finkit.ManicTime.Extensions;
-using Finkit.ManicTime.Shared.Network;
-using Finkit.ManicTime.Shared.Settings;
-using Finkit.ManicTime.Shared.StartupServices;
-using Finkit.ManicTime.Shared.Storage.Databases.Initialization;
-using LogEvents.ManicTimeClientMigrator.MigratorLogEvents;
+using Oblatix.ManicTime.Shared.StartupServices;
 using ManicTime.Client.Win.Migrator.Commands;
 using ManicTime.Client.Win.Migrator.Commands.Migrate;
 

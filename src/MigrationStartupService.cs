@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Autofac;
-using Finkit.ManicTime.Shared;
-using Finkit.ManicTime.Shared.CustomAttributes;
-using Finkit.ManicTime.Shared.StartupServices;
-using ManicTime.Client.Win.Migrator.Actions;
+using Oblatix.ManicTime.Shared;
+using Oblatix.ManicTime.Shared.StartupServices;
 using ManicTime.Client.Win.Migrator.Commands.Migrate;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.ActiveTag;
@@ -70,18 +68,17 @@ internal partial class MigrationStartupService : IStartupService
             {
                 string[] documentKeysToLookup = new[]
                 {
-                    DocumentFolderKeys.GetKeyHash(DocumentFolderKeys.WebSites),
-                    DocumentFolderKeys.GetKeyHash(DocumentFolderKeys.Files)
+                    DocumentFolderKeys.GetKeyHashFromKey(DocumentFolderKeys.WebSites),
+                    DocumentFolderKeys.GetKeyHashFromKey(DocumentFolderKeys.Files)
                 };
 
                 Dictionary<int, SourceFolder> sourceDocumentFoldersById = sourceReader
-                    .GetTrackedDocumentsByDocumentFolderKeyHashesCodes(documentKeysToLookup, cancellationToken)
+                    .GetFolders(documentKeysToLookup, cancellationToken)
                     .ToDictionary(x => x.FolderId);
 
-                // The check looks up each key hash's GetHashCode() in a dictionary keyed by
-                // FolderId, so a folder is found only when its FolderId equals that hash code; a
-                // missing key throws before any change is built.
-                string[] documentKeysNotFound = documentKeysToLookup.Where(x => !sourceDocumentFoldersById.ContainsKey(x.GetHashCode())).Select(DocumentFolderKeys.GetDisplayKeyFromKeyHash).ToArray();
+                // Each key hash must match the Key of a returned folder; a missing key throws
+                // before any change is built.
+                string[] documentKeysNotFound = documentKeysToLookup.Where(x => !sourceDocumentFoldersById.Values.Any(f => f.Key == x)).Select(DocumentFolderKeys.GetDisplayKeyFromKeyHash).ToArray();
                 if (documentKeysNotFound.Any())
                     throw new Exception("DocumentFolders not found in source database: " + string.Join(", ", documentKeysNotFound) + StringResourceLoader.LookupString(13309));
 
@@ -94,9 +91,9 @@ internal partial class MigrationStartupService : IStartupService
                 var nextDocumentChangeLogId = 0;
                 // Folders are visited in the order of the key array, web sites before files, so
                 // change ids follow that order rather than dictionary order.
-                foreach (SourceFolder sourceDocumentFolder in documentKeysToLookup.Select(x => sourceDocumentFoldersById[x.GetHashCode()]))
+                foreach (SourceFolder sourceDocumentFolder in documentKeysToLookup.Select(x => sourceDocumentFoldersById.Values.First(f => f.Key == x)))
                 {
-                    TryAddFolderChange(sourceChangeLogSchemaName, sourceDocumentFolder.SourceId, documentIdentitifierMappings, sourceDocumentFoldersById, migratedChangeLogs, ref destinationRandomSequence, ref nextDocumentChangeLogId);
+                    TryAddFolderChange(sourceChangeLogSchemaName, sourceDocumentFolder.FolderId, documentIdentitifierMappings, sourceDocumentFoldersById, migratedChangeLogs, ref destinationRandomSequence, ref nextDocumentChangeLogId);
                 }
 
                 return migratedChangeLogs.ToArray();
@@ -105,16 +102,16 @@ internal partial class MigrationStartupService : IStartupService
             {
                 string[] wellKnownComputerUsageKeys = new[]
                 {
-                    ComputerUsageKeys.GetKeyHash(ComputerUsageKeys.Active),
-                    ComputerUsageKeys.GetKeyHash(ComputerUsageKeys.Away),
-                    ComputerUsageKeys.GetKeyHash(ComputerUsageKeys.SessionLocked),
-                    ComputerUsageKeys.GetKeyHash(ComputerUsageKeys.PowerOff)
+                    ComputerUsageKeys.GetKeyHashFromKey(ComputerUsageKeys.Active),
+                    ComputerUsageKeys.GetKeyHashFromKey(ComputerUsageKeys.Away),
+                    ComputerUsageKeys.GetKeyHashFromKey(ComputerUsageKeys.SessionLocked),
+                    ComputerUsageKeys.GetKeyHashFromKey(ComputerUsageKeys.PowerOff)
                 };
 
-                Dictionary<int, SourceGroup> sourceComputerUsageGroupsById = sourceReader.GetTrackedComputerUsageComputerUsageGroups(wellKnownComputerUsageKeys, cancellationToken).ToDictionary(x => x.Id);
+                Dictionary<int, SourceGroup> sourceComputerUsageGroupsById = sourceReader.GetGroups(wellKnownComputerUsageKeys, cancellationToken).ToDictionary(x => x.GroupId);
 
                 string[] computerUsageKeysNotFound = wellKnownComputerUsageKeys
-                    .Where(x => !sourceComputerUsageGroupsById.ContainsKey(x.GetHashCode())).Select(ComputerUsageKeys.GetDisplayKeyFromKeyHash)
+                    .Where(x => !sourceComputerUsageGroupsById.Values.Any(g => g.Key == x)).Select(ComputerUsageKeys.GetDisplayKeyFromKeyHash)
                     .ToArray();
                 if (computerUsageKeysNotFound.Any())
                     throw new Exception("ComputerUsageGroups not found in source database: " + string.Join(", ", computerUsageKeysNotFound) + StringResourceLoader.LookupString(13309));
@@ -125,15 +122,15 @@ internal partial class MigrationStartupService : IStartupService
 
                 // Only activity groups whose id already has a document mapping are looked up, and
                 // the extra query is skipped when there are none.
-                int[] sourceActivityFolderIds = sourceComputerUsageGroupsById.Values.Where(x => x.GroupType == SourceGroup.GroupTypes.Activity).Select(x => x.Id).Distinct().Where(x => documentIdentitifierMappings.Keys.Contains(x)).ToArray();
+                int[] sourceActivityFolderIds = sourceComputerUsageGroupsById.Values.Where(x => x.FolderId.HasValue).Select(x => x.FolderId.Value).Distinct().Where(x => documentIdentitifierMappings.Keys.Contains(x)).ToArray();
                 var activitySourceFoldersById = new Dictionary<int, SourceFolder>();
                 if (sourceActivityFolderIds.Any())
-                    activitySourceFoldersById.AddRange(sourceReader.GetTrackedActivityActivityFolders(sourceActivityFolderIds, cancellationToken).ToDictionary(x => x.SourceId));
+                    activitySourceFoldersById.AddRange(sourceReader.GetFolders(sourceActivityFolderIds, cancellationToken).ToDictionary(x => x.FolderId));
 
                 // Groups are migrated in the fixed order active, away, session locked, power off,
                 // which fixes the order of the resulting change ids.
-                foreach (SourceGroup sourceGroup in wellKnownComputerUsageKeys.Select(x => sourceComputerUsageGroupsById[x.GetHashCode()])) {
-                    MigrateComputerUsageActivitiesCommand.MigrateComputerUsageActivity(sourceChangeLogSchemaName, changeLogSchema, sourceGroup.Id, documentIdentitifierMappings, activityIdentitifierMappings, documentKeysByFolderId, sourceComputerUsageGroupsById, activitySourceFoldersById, migratedChangeLogs, colorIdentitifierMappings, ref destinationRandomSequence, ref nextActiveChangeLogId);
+                foreach (SourceGroup sourceGroup in wellKnownComputerUsageKeys.Select(x => sourceComputerUsageGroupsById.Values.First(g => g.Key == x))) {
+                    MigrateComputerUsageActivitiesCommand.MigrateComputerUsageActivity(sourceChangeLogSchemaName, changeLogSchema, sourceGroup.GroupId, documentIdentitifierMappings, activityIdentitifierMappings, documentKeysByFolderId, sourceComputerUsageGroupsById, activitySourceFoldersById, migratedChangeLogs, colorIdentitifierMappings, ref destinationRandomSequence, ref nextActiveChangeLogId);
                 }
                 return migratedChangeLogs.ToArray();
             }
@@ -150,8 +147,8 @@ internal partial class MigrationStartupService : IStartupService
     {
         using (Logger.CreateScope(StringResourceLoader.LookupString(13289), null))
         {
-            var sourceTimesheetCategories = sourceReader.GetTrackedTimesheetCategories(sourceTimelineId, cancellationToken).ToArray();
-            int[] sourceTimesheetCategoryIds = sourceTimesheetCategories.Select(x => x.SourceId).Distinct().Where(x => colorIdentitifierMappings.ContainsKey(x)).ToArray();
+            var sourceTimesheetCategories = sourceReader.GetFolders(sourceTimelineId, cancellationToken).ToArray();
+            int[] sourceTimesheetCategoryIds = sourceTimesheetCategories.Select(x => x.FolderId).Distinct().Where(x => colorIdentitifierMappings.ContainsKey(x)).ToArray();
             // When no category has a color mapping, no changes are returned even though categories
             // exist.
             if (!sourceTimesheetCategoryIds.Any())
@@ -162,7 +159,7 @@ internal partial class MigrationStartupService : IStartupService
             {
                 // Every category is offered, but the lookup passed in holds only categories with a
                 // color mapping; it is rebuilt on each pass with the same contents.
-                TryAddFolderChange(sourceChangeLogSchemaName, sourceTimesheetCategory.SourceId, colorIdentitifierMappings, sourceTimesheetCategories.Where(x => sourceTimesheetCategoryIds.Contains(x.SourceId)).ToDictionary(x => x.SourceId), migratedChangeLogs, ref destinationRandomSequence, ref nextTimesheetsChangeLogId);
+                TryAddFolderChange(sourceChangeLogSchemaName, sourceTimesheetCategory.FolderId, colorIdentitifierMappings, sourceTimesheetCategories.Where(x => sourceTimesheetCategoryIds.Contains(x.FolderId)).ToDictionary(x => x.FolderId), migratedChangeLogs, ref destinationRandomSequence, ref nextTimesheetsChangeLogId);
             }
 
             return migratedChangeLogs.ToArray();

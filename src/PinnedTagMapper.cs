@@ -9,7 +9,7 @@ internal class PinnedTagMapper
 {
     public static PinnedTag[] GetPinnedTags(SourceDatabaseReader reader, CancellationToken token)
     {
-        var rows = SourcePinnedTag.FromSourceDatabaseReader(reader, token);
+        var rows = reader.GetPinnedTags(token);
         // Null means no pinned-tag data at all; an empty source gives an empty array.
         if (rows == null) return null;
         return rows.Select(ConvertToPinnedTag).ToArray();

@@ -13,7 +13,7 @@ internal class QuickBooksSettingsBuilder
         SourceDatabaseReader reader, CancellationToken cancellationToken)
     {
         SourceQuickBooksExportSettings settings =
-            SourceQuickBooksExportSettings.getSettings(reader, cancellationToken);
+            reader.GetQuickBooksExportSettings(cancellationToken);
 
         // A null here means the source has no settings to copy; callers get null rather than an
         // empty settings object.
@@ -25,43 +25,43 @@ internal class QuickBooksSettingsBuilder
         var quickBooksSettings = new QuickBooksSettings();
 
         quickBooksSettings.CustomerField =
-            settings.CustomerField;
+            settings.JobItem;
 
         quickBooksSettings.ExportMode =
-            settings.ExportMode;
+            settings.Billable;
 
         quickBooksSettings.ExportModifiers =
-            settings.ExportModifiers;
+            settings.BillableItem;
 
         quickBooksSettings.IntegrationType =
-            settings.IntegrationType;
+            settings.EmployeeItem;
 
         quickBooksSettings.PayrollItemField =
-            settings.PayrollItemField;
+            settings.PayrollItemItem;
 
         quickBooksSettings.ProjectField =
-            settings.ProjectField;
+            settings.JobText;
 
         quickBooksSettings.ProjectLevel =
-            settings.ProjectLevel;
+            settings.IsItemUnderJob;
 
         quickBooksSettings.ServiceItemField =
-            settings.ServiceItemField;
+            settings.ServiceItemItem;
 
         quickBooksSettings.TagField =
-            settings.TagField;
+            settings.NotesItem;
 
         quickBooksSettings.TimeSplit =
-            settings.TimeSplit;
+            settings.ServiceItemText;
 
         quickBooksSettings.TimezoneKind =
-            settings.TimezoneKind;
+            settings.EmployeeText;
 
         quickBooksSettings.TimezoneOffset =
-            settings.TimezoneOffset;
+            settings.PayrollItemText;
 
         quickBooksSettings.Version =
-            settings.Version;
+            settings.NotesText;
 
         return quickBooksSettings;
     }

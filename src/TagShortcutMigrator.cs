@@ -11,7 +11,7 @@ internal class TagShortcutMigrator
     /// </summary>
     public static TagShortcut[] ReadTagShortcuts(SourceDatabaseReader sourceDatabaseReader, CancellationToken cancellationToken)
     {
-        return sourceDatabaseReader.LoadTagShortcuts(cancellationToken)
+        return sourceDatabaseReader.GetTagShortcuts(cancellationToken)
             .Select(Map)
             .ToArray();
     }
@@ -20,7 +20,7 @@ internal class TagShortcutMigrator
     {
         var target = new TagShortcut();
         // The tag array is assigned by reference, not copied.
-        target.Tags = sourceTagShortcut.Tags;
+        target.Tags = sourceTagShortcut.TagGroups;
         target.Notes = sourceTagShortcut.Notes;
         target.Key = sourceTagShortcut.Key;
         return target;

@@ -15,7 +15,7 @@ internal static class TimesheetMigrator
     /// </summary>
     public static Timesheet[] ConvertTimesheets(SourceDatabaseReader sourceDatabaseReader, MigrationInfo migrationInfo, CancellationToken cancellationToken)
     {
-        return sourceDatabaseReader.LoadTimeSheets(cancellationToken)
+        return sourceDatabaseReader.GetTimesheets(cancellationToken)
             .Select(sourceTimeSheet => Migrate(sourceTimeSheet, migrationInfo))
             .ToArray();
     }
@@ -24,34 +24,29 @@ internal static class TimesheetMigrator
     {
         var target = new Timesheet();
 
-        SourceDateRangeViewSave sourceTimeSheetDate = sourceTimeSheet.DateRange;
-        SourceDateRangeType? rangeType = sourceTimeSheetDate?.Type;
+        SourceDateRangeViewSave sourceTimeSheetDate = sourceTimeSheet.DateRangeViewSave;
+        SourceDateRangeType? rangeType = sourceTimeSheetDate?.DateRangeType;
         int? rangeTypeValue = (int?) rangeType;
 
         // A missing date range is stored as -1, outside the range of enum values.
         target.DateRangeType = rangeTypeValue ?? -1;
 
         // Null when there is no date range, rather than an empty string.
-        target.StartDate = sourceTimeSheetDate?.Start.ToString();
-        target.EndDate = sourceTimeSheetDate?.End.ToString();
+        target.StartDate = sourceTimeSheetDate?.From.ToString();
+        target.EndDate = sourceTimeSheetDate?.To.ToString();
 
-        target.State = (int) sourceTimeSheet.State;
-        target.RoundingType = sourceTimeSheet.Round.Type;
-        target.RoundingValue = sourceTimeSheet.Round.Value;
+        target.State = (int) sourceTimeSheet.TotalByViewSave;
+        target.RoundingType = (int) sourceTimeSheet.RoundViewSave.RoundingOption;
+        target.RoundingValue = sourceTimeSheet.RoundViewSave.RoundingPrecision;
         // Days are joined with ";", for example 1, 3 and 5 become "1;3;5".
-        target.RoundingDays = string.Join<int>(";", sourceTimeSheet.Round.Days);
-        target.Tags = string.Join(";", GetIds(sourceTimeSheet.Filter.Tags, migrationInfo));
+        target.RoundingDays = string.Join<int>(";", sourceTimeSheet.ColumnsViewSave.ColumnTypes);
+        target.Tags = string.Join(";", GetIds(sourceTimeSheet.TimelineSelectViewSave.SelectedTimelines, migrationInfo));
 
-        target.Over24h = sourceTimeSheet.Players.Over24h;
-        target.IsTagsVisible = sourceTimeSheet.Players.IsTagsVisible;
-        target.WarningType = (int) sourceTimeSheet.Players.WarningType;
-        target.WarningDuration = sourceTimeSheet.Players.WarningDuration;
+        target.Over24h = sourceTimeSheet.UseTimeFormat;
+        target.IsTagsVisible = sourceTimeSheet.ColumnsViewSave.IncludeComments;
 
-        target.AverageByDate = sourceTimeSheet.AverageByDate;
-        // The target stores the inverse flag, so a disabled warning becomes false.
-        target.IsWarningCurrent = !sourceTimeSheet.IsWarningDisabled;
-        target.AverageByType = sourceTimeSheet.AverageByType;
-        target.AverageByMultiWeek = sourceTimeSheet.AverageByMultiWeek;
+        target.Name = sourceTimeSheet.Name;
+        target.NameTranslationKey = sourceTimeSheet.NameTranslationKey;
         target.IsDeleted = false;
 
         return target;
@@ -103,7 +98,7 @@ internal static class TimesheetMigrator
 
         // A name that already matches a known timeline is dropped rather than kept in bare form,
         // since newPath is returned with false.
-        if (migrationInfo.Timelines.Values.Any(x => x.Name == timelineName))
+        if (migrationInfo.Timelines.Values.Any(x => x.DisplayName == timelineName))
         {
             return false;
         }
@@ -126,17 +121,17 @@ internal static class TimesheetMigrator
 
         // The prefix depends on the timeline type: one type keys by SystemId, another by Name, and
         // every other type by Id.
-        if (viewTimeline.TimelineType == StringResourceLoader.LookupString(13165))
+        if (viewTimeline.SourceType == StringResourceLoader.LookupString(13165))
         {
-            newPath = StringResourceLoader.LookupString(12570) + viewTimeline.SystemId;
+            newPath = StringResourceLoader.LookupString(12570) + viewTimeline.TimelineId;
         }
-        else if (viewTimeline.TimelineType == StringResourceLoader.LookupString(12550))
+        else if (viewTimeline.SourceType == StringResourceLoader.LookupString(12550))
         {
-            newPath = StringResourceLoader.LookupString(16112) + viewTimeline.Name;
+            newPath = StringResourceLoader.LookupString(16112) + viewTimeline.DisplayName;
         }
         else
         {
-            newPath = StringResourceLoader.LookupString(12572) + viewTimeline.Id;
+            newPath = StringResourceLoader.LookupString(12572) + viewTimeline.TimelineKey;
         }
 
         return true;

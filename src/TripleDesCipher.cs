@@ -13,9 +13,9 @@ internal static class TripleDesCipher
         var iv = "aSd5e4!2".Select(p => (byte)p).ToArray();
         var ct = tds.CreateEncryptor(key, iv);
 
-        var input = Convert.FromBase64String(s);
+        var input = Encoding.UTF8.GetBytes(s);
         var result = ct.TransformFinalBlock(input, 0, input.Length);
-        return Encoding.UTF8.GetString(result);
+        return Convert.ToBase64String(result);
     }
 
     internal static string Decrypt(string s)
@@ -25,8 +25,8 @@ internal static class TripleDesCipher
         var iv = "aSd5e4!2".Select(p => (byte)p).ToArray();
         var ct = tds.CreateDecryptor(key, iv);
 
-        var input = Encoding.UTF8.GetBytes(s);
+        var input = Convert.FromBase64String(s);
         var result = ct.TransformFinalBlock(input, 0, input.Length);
-        return Convert.ToBase64String(result);
+        return Encoding.UTF8.GetString(result);
     }
 }

@@ -12,7 +12,7 @@ using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Statistics;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
 using Autofac;
-using Finkit.ManicTime.Shared.AppSettings;
+using Oblatix.ManicTime.Shared.AppSettings;
 using Finkit.ManicTime.Shared.Logging;
 using Shared.Storage.AppSettings;
 using Shared.Storage.DocumentDb;
@@ -66,15 +66,15 @@ class Program
 
             try
             {
+                Globals.Configure(args);
                 var applicationController = Globals.ApplicationComponentContext.Resolve<ApplicationController>();
                 Logger.Debug("ApplicationController resolved");
-                applicationController.Run(args);
+                result = await applicationController.RunAsync(cancellationToken).ConfigureAwait(false);
                 Logger.Debug("ApplicationController run completed");
-                result = 0;
             }
             catch (OperationCanceledException)
             {
-                Environment.ExitCode = 2;
+                result = 2;
             }
             catch (NotSupportedMigrationException ex)
             {
@@ -85,13 +85,10 @@ class Program
             catch (Exception ex)
             {
                 Logger.Error(ex);
-                Environment.ExitCode = 99;
+                result = 99;
             }
             finally
             {
-                // This always runs last and overwrites the exit codes set in the catch blocks
-                // above. A cancellation or an unexpected error therefore leaves ExitCode as 0, and
-                // an unsupported migration leaves it as 14.
                 Environment.ExitCode = result;
             }
         }

@@ -1,7 +1,7 @@
 using System.Threading;
 using System.Threading.Tasks;
-using Finkit.ManicTime.Shared;
-using Finkit.ManicTime.Shared.AppSettings;
+using Oblatix.ManicTime.Shared;
+using Oblatix.ManicTime.Shared.AppSettings;
 
 namespace ManicTime.Client.Win.Migrator
 {

@@ -81,8 +81,8 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure
             });
             // The SQLite provider resolves both as itself and as ISqliteDatabaseProvider.
             builder.RegisterType<SqliteDatabaseProvider>().AsSelf().As<ISqliteDatabaseProvider>();
-            container = builder.Build();
             builder.Register(c => container).As<IContainer>();
+            container = builder.Build();
             return new AutofacServiceLocator(container);
         }
 

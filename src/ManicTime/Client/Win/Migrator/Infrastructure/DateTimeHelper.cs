@@ -143,5 +143,13 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure
         {
             return new DateTime(date.Year, 1, 1);
         }
+
+        /// <summary>
+        /// The time read as local time, with the local zone's offset at that time.
+        /// </summary>
+        public static DateTimeOffset CreateDateTimeOffsetInLocalTimeZone(this DateTime localTime)
+        {
+            return new DateTimeOffset(localTime, TimeZoneInfo.Local.GetUtcOffset(localTime));
+        }
     }
 }

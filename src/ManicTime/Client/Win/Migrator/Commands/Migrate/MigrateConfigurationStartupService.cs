@@ -5,6 +5,7 @@ using Autofac;
 using Oblatix.ManicTime.Shared;
 using Oblatix.ManicTime.Shared.AppSettings;
 using Oblatix.ManicTime.Shared.StartupServices;
+using ManicTime.Client.Win.Migrator.Infrastructure;
 using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 using Shared.Storage.Sqlite;
 
@@ -12,7 +13,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
 {
     public class MigrateConfigurationStartupService: IStartupService
     {
-        private const string _targetDatabaseFileName = "ManicTime.sdf";
+        private const string _sourceDatabaseFileName = "ManicTime.sdf";
         private const string _tempDatabaseFileName = "ManicTimeCore.db";
         private readonly GlobalAppSettings _appSettings;
         private readonly ISqliteConnectionStringFactory _sqliteConnectionStringFactory;
@@ -37,7 +38,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
         public async Task<StartupServiceStartResult> StartAsync(CancellationToken cancellationToken)
         {
             var settingsSnapshot = _appSettings.GetCurrent();
-            var databaseFileName = settingsSnapshot.GetValue(As.TrackedDataDataDatabasePath)?.ToString() ?? @"C:\Program Files (x86)\ManicTime";
+            var databaseFileName = settingsSnapshot.GetValue(As.TrackedDataDataDatabasePath)?.ToString() ?? _sourceDatabaseFileName;
             _databasePath = Path.Combine(settingsSnapshot.GetSourceDataDirectory(), databaseFileName);
             _temporaryExportDatabasePath = Path.Combine(settingsSnapshot.GetDataDirectory(), GetTemporaryFilePath(databaseFileName));
             _targetDatabasePath = Path.Combine(settingsSnapshot.GetSourceDataDirectory(), _tempDatabaseFileName);
@@ -62,14 +63,14 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
 
             using (ConsoleHelper.Block(ConsoleMessages.CopyingSourceDatabase, null))
             {
-                var progress = _progressReport.CreateCopyProgress(new FileInfo(_databasePath).Length, 100);
+                var progress = _progressReport.GetReporter(new FileInfo(_databasePath).Length, 100);
 
                 if (!Directory.Exists(settingsSnapshot.GetDataDirectory()))
                 {
                     Directory.CreateDirectory(settingsSnapshot.GetDataDirectory());
                 }
 
-                await ClientFile.CopyAsync(_databasePath, _temporaryExportDatabasePath, true, progress, cancellationToken).ConfigureAwait(false);
+                await FileHelper.CopyAsync(_databasePath, _temporaryExportDatabasePath, true, progress, cancellationToken).ConfigureAwait(false);
             }
 
             cancellationToken.ThrowIfCancellationRequested();
@@ -98,7 +99,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
 
         public Task StopAsync(CancellationToken cancellationToken)
         {
-            if (MigrationResult.Succeeded)
+            if (MigrationResult.Completed)
             {
                 var settingsSnapshot = _appSettings.GetCurrent();
                 ConsoleHelper.Write(new ConsoleEntry.Info(ConsoleMessages.MovingTargetDatabase));

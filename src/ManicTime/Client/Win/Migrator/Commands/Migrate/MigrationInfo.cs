@@ -5,7 +5,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
     /// <summary>
     /// Collects source-to-target server and timeline mappings gathered during a migration.
     /// </summary>
-    public class MigrationInfo
+    public partial class MigrationInfo
     {
         readonly Dictionary<int, string> sourceServerIdToTargetServerIdMap;
 

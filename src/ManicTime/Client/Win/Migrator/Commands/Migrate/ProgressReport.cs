@@ -32,6 +32,17 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
         {
             ReportProgress(100);
         }
+
+        /// <summary>
+        /// Ends the run's progress: a completed migration reports 100.
+        /// </summary>
+        public void EndTimeTrackingErrorReporting()
+        {
+            if (MigrationResult.Completed)
+            {
+                ReportCompleted();
+            }
+        }
         readonly List<ProgressEntry> reporters = new List<ProgressEntry>();
 
         int progress;

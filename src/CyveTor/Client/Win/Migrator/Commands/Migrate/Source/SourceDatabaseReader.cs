@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.Threading;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Server;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Server;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
 using Newtonsoft.Json;
 
-namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Source
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     public partial class SourceDatabaseReader
     {

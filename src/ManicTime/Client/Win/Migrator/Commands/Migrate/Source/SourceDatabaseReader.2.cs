@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.SqlServerCe;
 using System.Threading;
-using Finkit.ManicTime.Shared.Database;
+using Oblatix.ManicTime.Shared.Database;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.ActiveTag;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.QuickBooksExport;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.RecentSearch;
@@ -12,6 +12,7 @@ using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
 using ManicTime.Shared;
 using Newtonsoft.Json;
 using Serilog;
+using SerilogTimings.Extensions;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -248,7 +249,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// This is lazy. ID, ClientID, Guid, RootRuleID and UpdateTime are cast directly and must
         /// be non-NULL. Name, RootRuleIndex and TypeIndex use "as", so NULL becomes null.
         /// </summary>
-        public IEnumerable<SourceTimeline> GetTimelines(CancellationToken cancellationToken)
+        public IEnumerable<SourceTimeline> GetTimelineRecords(CancellationToken cancellationToken)
         {
             var sql = @"SELECT ID, ClientID, Guid, Name, RootRuleIndex, RootRuleID, UpdateTime, TypeIndex, AffectsWebSearch FROM Timelines";
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.SqlServerCe;
 using System.Linq;
 using System.Threading;
-using Oblatix.ManicTime.Shared.Platform;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {

@@ -4,8 +4,6 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source {
   using System.Linq;
   using System.Threading;
   using Oblatix.ManicTime.Common;
-  using Shared.Storage;
-  using Shared.Storage.Sqlite;
 
   /// <summary>
   ///   Provides methods for accessing source database

@@ -125,7 +125,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source {
         }
 
         public IEnumerable<ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics.SourceDbGroupStatistics>
-            GetStatistics(CancellationToken cancelToken)
+            GetGroupStatisticsByGroup(CancellationToken cancelToken)
         {
             using (Profiler.Measure("SourceDatabaseReader.GetStatistics", null)) {
                 using (var source = CreateDatabaseConnection(cancelToken)) {

@@ -5,13 +5,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading;
 using Shared.Storage;
-using Shared.Storage.Sqlite.CommonTypes.Columns;
-using Shared.Storage.Sqlite.Linq;
-using Shared.Storage.Sqlite.Tables.Columns;
-using Shared.Storage.Sqlite.Tables.Queries.SelectQuery.Data;
 using Shared.Extensions;
-using Shared.Logging;
-using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.ColumnSchema;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Helpers;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
 
@@ -67,7 +61,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// down. Like the other readers, it runs lazily and holds its connection open while the
         /// caller enumerates.
         /// </summary>
-        public IEnumerable<SourceDbTopStatistics> GetTopStatistics(CancellationToken cancellationToken = default(CancellationToken))
+        public IEnumerable<SourceDbTopStatistics> GetTopItemStatistics(CancellationToken cancellationToken = default(CancellationToken))
         {
             // Runs on the first MoveNext, because the method is an iterator.
             cancellationToken.ThrowIfCancellationRequested();

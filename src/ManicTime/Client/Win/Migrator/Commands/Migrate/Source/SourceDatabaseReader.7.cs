@@ -16,7 +16,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// caller starts enumerating. The connection stays open until enumeration finishes or the
         /// enumerator is disposed.
         /// </summary>
-        public IEnumerable<SourceDbStatisticsGroup> GetStatistics(CancellationToken cancellationToken)
+        public IEnumerable<SourceDbStatisticsGroup> GetTagStatisticsGroups(CancellationToken cancellationToken)
         {
             cancellationToken.ThrowIfCancellationRequested();
             // Disposal runs in reverse order, so the connection closes before this scope ends.

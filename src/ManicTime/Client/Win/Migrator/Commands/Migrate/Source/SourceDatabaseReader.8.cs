@@ -14,7 +14,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// until enumeration ends or the enumerator is disposed. A caller that stops early must
         /// dispose the enumerator to close it.
         /// </summary>
-        public IEnumerable<SourceServer> GetServers(CancellationToken cancelToken)
+        public IEnumerable<SourceServer> GetServerResources(CancellationToken cancelToken)
         {
             // This scope and the connection span the whole enumeration, not just the query,
             // because both using blocks enclose the yield loop.
@@ -46,7 +46,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// <summary>
         /// Runs lazily like GetServers, opening one connection per enumeration.
         /// </summary>
-        public IEnumerable<SourceServerDocument> GetServerDocuments(CancellationToken cancelToken)
+        public IEnumerable<SourceServerDocument> GetClientDocuments(CancellationToken cancelToken)
         {
             using (DisposableFactory.Create(StringResourceLoader.LookupString(11499), null))
             using (var connection = OpenReadConnection(cancelToken))
@@ -74,7 +74,7 @@ ClientDocument;";
         /// <summary>
         /// Runs lazily like GetServers, opening one connection per enumeration.
         /// </summary>
-        public IEnumerable<SourceTimelineShare> GetTimelineShares(CancellationToken cancelToken)
+        public IEnumerable<SourceTimelineShare> GetTimelineSharedTo(CancellationToken cancelToken)
         {
             using (DisposableFactory.Create(StringResourceLoader.LookupString(11467), null))
             using (var connection = OpenReadConnection(cancelToken))

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using ManicTime.Client.Win.Core.Database.QueryBuilder;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics;
-using Shared.Logging;
 using Shared.Utils;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source

@@ -359,7 +359,7 @@ order by
 
         #region Timesheets
 
-        public IEnumerable<SourceTimeSheet> GetTimesheets(CancellationToken cancellationToken)
+        public IEnumerable<SourceTimeSheet> GetTimesheetRows(CancellationToken cancellationToken)
         {
             using (var connection = GetConnection(cancellationToken))
             {
@@ -378,7 +378,7 @@ order by
 
         #region PinnedTags
 
-        public IEnumerable<SourceTagShortcut> GetTagShortcuts(CancellationToken cancellationToken)
+        public IEnumerable<SourceTagShortcut> GetTagShortcutRows(CancellationToken cancellationToken)
         {
             using (var connection = GetConnection(cancellationToken))
             {

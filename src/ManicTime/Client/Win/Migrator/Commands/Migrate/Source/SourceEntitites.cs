@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using Oblatix.ManicTime.Shared.Database;
 
 // ReSharper disable once CheckNamespace
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
@@ -111,6 +113,23 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             _startTime = startTime;
             _endTime = endTime;
             _textData = textData;
+        }
+
+        /// <summary>
+        /// Start and end are stored as ISO 8601 text with their offset.
+        /// </summary>
+        public SourceActivity(DatabaseRow row)
+            : this(row.Get<int>("Id"), row.Get<string>("DisplayName"), row.Get<int?>("GroupId"), row.Get<int?>("GroupListId"),
+                DateTimeOffset.Parse(row.Get<string>("StartTime"), CultureInfo.InvariantCulture), DateTimeOffset.Parse(row.Get<string>("EndTime"), CultureInfo.InvariantCulture), row.Get<string>("TextData"))
+        {
+        }
+
+        /// <summary>
+        /// The shape the activity reader by group gives: no group or group list ids.
+        /// </summary>
+        public SourceActivity(int activityId, string displayName, bool hasGroup, bool hasGroupList, DateTimeOffset startTime, DateTimeOffset endTime, string textData)
+            : this(activityId, displayName, null, null, startTime, endTime, textData)
+        {
         }
     }
 }

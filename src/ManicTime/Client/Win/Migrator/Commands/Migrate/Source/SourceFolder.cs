@@ -1,3 +1,5 @@
+using Oblatix.ManicTime.Shared.Database;
+
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>
@@ -19,6 +21,19 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             DisplayName = displayName;
             Color = color;
             Key = key;
+        }
+
+        public SourceFolder(DatabaseRow row)
+            : this(row.Get<int>("Id"), row.Get<string>("DisplayName"), row.Get<int>("Color"), row.Get<string>("Key"))
+        {
+        }
+
+        /// <summary>
+        /// The shape the owner-keyed folder reader gives, every value as text.
+        /// </summary>
+        public SourceFolder(string folderId, string displayName, string color, string key)
+            : this(int.Parse(folderId), displayName, color != null ? int.Parse(color) : 0, key)
+        {
         }
     }
 }

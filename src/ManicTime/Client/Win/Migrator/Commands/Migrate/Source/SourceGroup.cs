@@ -1,3 +1,6 @@
+using Oblatix.ManicTime.Shared.Database;
+using System;
+
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>
@@ -50,6 +53,29 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         {
             return new SourceGroup(GroupId, DisplayName, Color, Icon16, Icon32, null,
                 TextData, Key, DeleteWhenNotUsed, SkipColor);
+        }
+
+        public SourceGroup(DatabaseRow row)
+            : this(row.Get<int>("Id"), row.Get<string>("DisplayName"), row.Get<int>("Color"), row.Get<byte[]>("Icon16"), row.Get<byte[]>("Icon32"),
+                row.Get<int?>("FolderId"), row.Get<string>("TextData"), row.Get<string>("Key"), row.Get<bool>("DeleteWhenNotUsed"), row.Get<bool>("SkipColor"))
+        {
+        }
+
+        /// <summary>
+        /// The shape the tag-view group readers give: id, name and folder as text; the view's
+        /// numbers and time do not carry over.
+        /// </summary>
+        public SourceGroup(string groupId, string displayName, string folderId, int color, int rule, DateTime updated, string textData, string key, bool deleteWhenNotUsed, bool skipColor)
+            : this(int.Parse(groupId), displayName, color, null, null, int.Parse(folderId), textData, key, deleteWhenNotUsed, skipColor)
+        {
+        }
+
+        /// <summary>
+        /// The shape the named-group reader gives: id and name; an inactive group is deleted when not used.
+        /// </summary>
+        public SourceGroup(string groupId, string displayName, bool isActive, long? utcOffset, string groupType, long groupOrder)
+            : this(int.Parse(groupId), displayName, 0, null, null, null, null, null, !isActive, false)
+        {
         }
     }
 }

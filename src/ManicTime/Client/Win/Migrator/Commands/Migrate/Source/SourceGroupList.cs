@@ -1,3 +1,5 @@
+using Oblatix.ManicTime.Shared.Database;
+
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>
@@ -22,6 +24,22 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             DeleteWhenNotUsed = deleteWhenNotUsed;
             Color = color;
             GroupIds = groupIds;
+        }
+
+        /// <summary>
+        /// One GroupListMembers row: the list with that one member.
+        /// </summary>
+        public SourceGroupList(DatabaseRow row)
+            : this(row.Get<int>("GroupListId"), false, null, new[] { row.Get<int>("GroupId") })
+        {
+        }
+
+        /// <summary>
+        /// The shape the list reader by group gives; the name does not carry over.
+        /// </summary>
+        public SourceGroupList(int groupListId, string listName, bool isActive, int[] groupIds)
+            : this(groupListId, !isActive, null, groupIds)
+        {
         }
     }
 }

@@ -1,3 +1,5 @@
+using Oblatix.ManicTime.Shared.Database;
+
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
     /// <summary>
@@ -40,6 +42,20 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             SourceAddress = sourceAddress;
             UpdateInterval = updateInterval;
             TextData = textData;
+        }
+
+        public SourceTimeline(DatabaseRow row)
+            : this(row.Get<int>("Id"), row.Get<string>("TypeName"), row.Get<string>("DisplayName"), row.Get<int>("DisplayOrder"),
+                row.Get<string>("GenericTypeName"), row.Get<string>("SourceTypeName"), row.Get<string>("SourceAddress"), row.Get<int>("UpdateInterval"), row.Get<string>("TextData"))
+        {
+        }
+
+        /// <summary>
+        /// The shape the client-keyed timeline reader gives: only the id, name and type index carry over.
+        /// </summary>
+        public SourceTimeline(int id, int clientId, string guid, string name, int? rootRuleIndex, int rootRuleId, string updateTime, int? typeIndex, bool affectsWebSearch)
+            : this(id, typeIndex?.ToString(), name, rootRuleIndex ?? 0, null, null, guid, 0, null)
+        {
         }
     }
 }

@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Shared.Storage.DocumentDb;
 
-namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 {
     /// <summary>
     /// Registers the tag source document layout with the document store and saves migrated tag
@@ -32,7 +32,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource
                         .WithIndex(document => document.UpdatedUtcTime)
                         .JsonConverter(
                             (document, metadata) => new TagSourceInstanceDocument(
-                                document.TagSourceInstanceId,
+                                metadata.Id,
                                 document.ServiceProviderId,
                                 document.Name,
                                 document.StartingTags,

@@ -1,8 +1,4 @@
 using Oblatix.ManicTime.Common;
-using Oblatix.ManicTime.Common.Entities.Projects;
-using Oblatix.ManicTime.Common.Tags;
-using Oblatix.ManicTime.Tags;
-using Oblatix.ManicTime.Tracking.Tagging;
 using Newtonsoft.Json;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Server

@@ -19,5 +19,27 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Server
         public bool SyncTagsFromServer { get; set; }
 
         public ApproveServerTagsType ApproveServerTagsType { get; set; }
+
+        public int Id { get; set; }
+
+        public string Name { get; set; }
+
+        public string UserName { get; set; }
+
+        public bool UseDefaultCredentials { get; set; }
+
+        public ApproveServerTagsType ApproveServerTags { get; set; }
+
+        public SourceServer()
+        {
+        }
+
+        /// <summary>
+        /// The shape the token reader gives: only the address carries over.
+        /// </summary>
+        public SourceServer(string serverUrl, string refToken, string updateTime)
+        {
+            Url = serverUrl;
+        }
     }
 }

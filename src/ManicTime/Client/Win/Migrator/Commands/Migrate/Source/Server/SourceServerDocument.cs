@@ -8,5 +8,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Server
         public bool IsPaused { get; set; }
 
         public int ServerId { get; set; }
+
+        public int ChangeVersion { get; set; }
     }
 }

@@ -14,5 +14,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Server
         public string ServerTimelineId { get; set; }
 
         public string UpdateStateKey { get; set; }
+
+        public int UserId { get; set; }
+
+        public int Permission { get; set; }
+
+        public string UserName { get; set; }
+
+        public string DisplayName { get; set; }
     }
 }

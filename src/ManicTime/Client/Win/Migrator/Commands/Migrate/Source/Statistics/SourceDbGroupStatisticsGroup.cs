@@ -1,3 +1,6 @@
+using System;
+using Oblatix.ManicTime.Shared.Database;
+
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics
 {
     /// <summary>
@@ -12,5 +15,59 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics
         public int? GroupId { get; set; }
 
         public int? FolderId { get; set; }
+
+        // Column positions of the all-groups statistics query.
+        public const int COLUMN_GROUPNAME = 0;
+        public const int COLUMN_DISPLAYVALUE = 1;
+        public const int COLUMN_COUNTIDSFROMTABLEFORGROUP = 2;
+        public const int COLUMN_COUNTNOTMERGEDITEMSFROMREPORTORARTURLFROMACTIVEITEMGROUP = 3;
+        public const int COLUMN_COUNTITEMSFROMACTIVEITEMGROUP = 4;
+        public const int COLUMN_COUNTALL = 5;
+        public const int COLUMN_GROUPITEMCACHE = 6;
+        public const int COLUMN_MINDURATION = 7;
+        public const int COLUMN_MAXDURATION = 8;
+        public const int COLUMN_CACHEDGROUPITEMCOUNT = 9;
+        public const int COLUMN_CACHEDROWCOUNT = 10;
+        public const int COLUMN_APPEARSINACTIVEGROUPING = 11;
+
+        public object GroupName { get; set; }
+
+        public string DisplayName { get; set; }
+
+        public int IdsFromTable { get; set; }
+
+        public int NotMergedItems { get; set; }
+
+        public int ItemsCount { get; set; }
+
+        public int AllIdsFromTable { get; set; }
+
+        public TimeSpan GroupItemCache { get; set; }
+
+        public TimeSpan MinDuration { get; set; }
+
+        public TimeSpan MaxDuration { get; set; }
+
+        public int CacheRows { get; set; }
+
+        public int CachedGroupItemCount { get; set; }
+
+        public int GroupItemCacheActive { get; set; }
+
+        public DateTime SummaryTag1 { get; set; }
+
+        public DateTime SummaryTag2 { get; set; }
+
+        public SourceDbGroupStatisticsGroup()
+        {
+        }
+
+        public SourceDbGroupStatisticsGroup(DatabaseRow row)
+        {
+            GroupStatisticsGroupId = row.Get<int>("GroupStatisticsGroupId");
+            GroupStatisticsId = row.Get<int>("GroupStatisticsId");
+            GroupId = row.Get<int?>("GroupId");
+            FolderId = row.Get<int?>("FolderId");
+        }
     }
 }

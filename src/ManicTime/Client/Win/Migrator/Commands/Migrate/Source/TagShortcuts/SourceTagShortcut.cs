@@ -1,3 +1,6 @@
+using Newtonsoft.Json;
+using Oblatix.ManicTime.Shared.Database;
+
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts
 {
     /// <summary>
@@ -10,5 +13,17 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagShortcuts
         public string Notes { get; set; }
 
         public char Key { get; set; }
+
+        public SourceTagShortcut()
+        {
+        }
+
+        /// <summary>
+        /// A row whose Data column holds the JSON document.
+        /// </summary>
+        public SourceTagShortcut(DatabaseRow row)
+        {
+            JsonConvert.PopulateObject(row.Get<string>("Data"), this, JsonSettingsProvider.GetSettings());
+        }
     }
 }

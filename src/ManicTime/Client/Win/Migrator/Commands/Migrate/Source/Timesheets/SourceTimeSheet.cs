@@ -1,3 +1,6 @@
+using Newtonsoft.Json;
+using Oblatix.ManicTime.Shared.Database;
+
 using Oblatix.ManicTime.Shared.TimeSheet;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Timesheets
@@ -29,5 +32,17 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Timesheets
         /// to survive migration.
         /// </summary>
         public string NameTranslationKey { get; set; }
+
+        public SourceTimeSheet()
+        {
+        }
+
+        /// <summary>
+        /// A row whose Data column holds the JSON document.
+        /// </summary>
+        public SourceTimeSheet(DatabaseRow row)
+        {
+            JsonConvert.PopulateObject(row.Get<string>("Data"), this, JsonSettingsProvider.GetSettings());
+        }
     }
 }

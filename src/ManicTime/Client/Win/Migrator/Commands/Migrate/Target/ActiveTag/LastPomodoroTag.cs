@@ -6,11 +6,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.ActiveTag
     /// </summary>
     public class LastPomodoroTag
     {
-        public TagNoteCombination WorkTag { get; set; }
+        public LastPomodoroTimerData WorkTag { get; set; }
 
-        public TagNoteCombination BreakTag { get; set; }
+        public LastPomodoroTimerData BreakTag { get; set; }
 
-        public LastPomodoroTag(TagNoteCombination workTag, TagNoteCombination breakTag)
+        public LastPomodoroTag(LastPomodoroTimerData breakTag, LastPomodoroTimerData workTag)
         {
             WorkTag = workTag;
             BreakTag = breakTag;

@@ -52,7 +52,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
             {
                 return documentDatabase.CreateAsync(
                     transaction,
-                    new TextPair {EnvironmentId = environmentId},
+                    new TextPair {FirstValue = environmentId},
                     cancellationToken
                 );
             }
@@ -76,16 +76,16 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
             {
                 var viewTimeline = new ViewTimeline
                 {
-                    TimelineKey = sourceTimeline.TimelineId.ToString(),
-                    Key = displayName,
-                    DisplayName = startTag,
-                    StartDateTime = sourceTimeline.CollectedFrom,
-                    Description = string.IsNullOrEmpty(sourceTimeline.Description) ? null : sourceTimeline.Description,
-                    ContentId = sourceTimeline.ContentNumber,
-                    ContentType = sourceTimeline.ContentType,
-                    LocalizationDate = endTag,
-                    ContentGroupType = sourceTimeline.ContentGroupType,
-                    PrivateProperties = privateProperties
+                    TimelineId = sourceTimeline.TimelineId,
+                    TimelineKey = displayName,
+                    SchemaName = startTag,
+                    DisplayName = sourceTimeline.DisplayName,
+                    BaseSchemaName = string.IsNullOrEmpty(sourceTimeline.GenericTypeName) ? null : sourceTimeline.GenericTypeName,
+                    DisplayOrder = sourceTimeline.DisplayOrder,
+                    SourceType = sourceTimeline.SourceTypeName,
+                    SourceAddress = endTag,
+                    UpdateInterval = sourceTimeline.UpdateInterval,
+                    Properties = privateProperties
                 };
 
                 return documentDatabase.CreateAsync(transaction, viewTimeline, cancellationToken);

@@ -21,9 +21,9 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins {
         /// values so unknown types pass through unchanged.
         /// </summary>
         public static bool MigrateTargetValues(SourceTimeline sourceTimeline, string timelineKey, MigrationInfo migrationInfo, out string viewTimelineKey, out string sourceAddress, out string schemaName, out Dictionary<string, object> properties) {
-            var typeId = sourceTimeline.Type;
+            var typeId = sourceTimeline.SourceTypeName;
             viewTimelineKey = timelineKey;
-            schemaName = sourceTimeline.SchemaName;
+            schemaName = sourceTimeline.TypeName;
             sourceAddress = sourceTimeline.SourceAddress;
             // Left null unless a plugin helper sets it, so callers must handle a null property
             // bag.

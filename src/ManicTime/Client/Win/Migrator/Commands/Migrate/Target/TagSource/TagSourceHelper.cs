@@ -1,5 +1,7 @@
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBooks;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.ServerTags;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Dynamic;
@@ -14,10 +16,10 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 		{
 			// The filter is lazy, so the handlers run only when ToArray below enumerates the
 			// sequence.
-			IEnumerable<SourceTagSourceInstanceDocument> sourceTagSourceInstanceDocuments = sourceDatabaseReader.GetSourceTagSourceInstanceDocuments(cancellationToken).WhereNotDeleted(sourceDatabaseReader, migrationInfo, cancellationToken);
+			IEnumerable<SourceTagSourceInstanceDocument> sourceTagSourceInstanceDocuments = sourceDatabaseReader.GetTagSourceInstanceDocuments(cancellationToken).WhereNotDeleted(sourceDatabaseReader, migrationInfo, cancellationToken);
 			// Each result pairs the source Id with the new document so callers can build the
 			// old-to-new id map used for the cache documents.
-			return sourceTagSourceInstanceDocuments.Select((SourceTagSourceInstanceDocument s) => new System.Tuple<int, TagSourceInstanceDocument>(s.Id, TagSourceHelper.CreateTagSourceInstanceDocument(s))).ToArray();
+			return sourceTagSourceInstanceDocuments.Select((SourceTagSourceInstanceDocument s) => new System.Tuple<int, TagSourceInstanceDocument>(s.DocumentId, TagSourceHelper.CreateTagSourceInstanceDocument(s))).ToArray();
 		}
 
 		/// <summary>
@@ -26,12 +28,12 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 		/// </summary>
 		public static TagCombinationListDto[] CreateTagSourceInstanceCacheDocuments(SourceDatabaseReader sourceDatabaseReader, Dictionary<int, int> migratedTagSourceInstanceIdMap, CancellationToken cancellationToken)
 		{
-			SourceTagSourceInstanceCacheDocument[] sourceDocuments = sourceDatabaseReader.GetSourceTagSourceInstanceCacheDocuments(cancellationToken).ToArray();
+			SourceTagSourceInstanceCacheDocument[] sourceDocuments = sourceDatabaseReader.GetTagSourceInstanceCacheDocuments(cancellationToken).ToArray();
 			IEnumerable<TagCombinationListDto> tagCombinationListDtos = migratedTagSourceInstanceIdMap.Select(delegate (KeyValuePair<int, int> m)
 			{
 				// A linear scan for each mapped id; with n caches and m ids this is n*m
 				// comparisons. The first document with a matching Id wins if ids repeat.
-				SourceTagSourceInstanceCacheDocument tagSourceInstanceCacheDocument = sourceDocuments.FirstOrDefault((SourceTagSourceInstanceCacheDocument s) => s.Id == m.Key);
+				SourceTagSourceInstanceCacheDocument tagSourceInstanceCacheDocument = sourceDocuments.FirstOrDefault((SourceTagSourceInstanceCacheDocument s) => s.TagSourceInstanceId == m.Key);
 				return TagSourceHelper.CreateTagSourceInstanceCacheDocument(tagSourceInstanceCacheDocument, m.Value);
 			}).ToArray();
 			// Source ids in the map that have no cache document produce null and are dropped here,
@@ -51,15 +53,15 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 				while (enumerator.MoveNext())
 				{
 					SourceTagSourceInstanceDocument sourceEntity = enumerator.Current;
-					string entityType = sourceEntity.EntityType;
+					string entityType = sourceEntity.ServiceProviderId;
 					SourceTagSourceInstanceDocument sourceTagSourceInstanceDocument;
 					if (entityType == "CalendarEventTagSource")
 					{
-						sourceTagSourceInstanceDocument = sourceEntity.HandleCalendarEventTagSource(migrationInfo);
+						sourceTagSourceInstanceDocument = ServerTagsHelper.MigrateDocument(sourceEntity, migrationInfo);
 					}
 					else if (entityType == "BrowserUrlTagSource")
 					{
-						sourceTagSourceInstanceDocument = sourceEntity.HandleBrowserUrlTagSource(sourceReader, cancellationToken);
+						sourceTagSourceInstanceDocument = FreshBooksHelper.MigrateDocument(sourceEntity, sourceReader, cancellationToken);
 					}
 					else
 					{
@@ -77,19 +79,18 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 		private static TagSourceInstanceDocument CreateTagSourceInstanceDocument(SourceTagSourceInstanceDocument s)
 		{
 			TagSourceInstanceDocument tagSourceInstanceDocument = new TagSourceInstanceDocument();
-			tagSourceInstanceDocument.EntityType = s.EntityType;
-			tagSourceInstanceDocument.RevisionId = s.RevisionId;
-			// The source ClientTimestamp is carried over as the target ClientVersion.
-			tagSourceInstanceDocument.ClientVersion = s.ClientTimestamp;
-			tagSourceInstanceDocument.ClientId = s.ClientId;
+			tagSourceInstanceDocument.ServiceProviderId = s.ServiceProviderId;
+			tagSourceInstanceDocument.Name = s.Name;
+			tagSourceInstanceDocument.StartingTags = s.StartingTags;
+			tagSourceInstanceDocument.IsApprovedTagSource = s.IsApprovedTagSource;
 			TagSourceInstanceDocument tagSourceInstanceDocument2 = tagSourceInstanceDocument;
-			string text = s.Metadata;
-			// A null Metadata is replaced with an empty string before it is deserialized.
+			string text = s.SerializedSettings;
+			// A null SerializedSettings is replaced with an empty string before it is deserialized.
 			if ((text == null ? 0 : 1) == 0)
 			{
 				text = string.Empty;
 			}
-			tagSourceInstanceDocument2.Metadata = JsonConvert.DeserializeObject<ExpandoObject>(text, JsonSettingsProvider.GetSettings());
+			tagSourceInstanceDocument2.Settings = JsonConvert.DeserializeObject<ExpandoObject>(text, JsonSettingsProvider.GetSettings());
 			return tagSourceInstanceDocument;
 		}
 
@@ -101,9 +102,9 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 			}
 			return new TagCombinationListDto
 			{
-				Id = targetId,
-				TagSourceCombinationJsonItems = sourceEntity.CacheData.Select((SourceTagSourceItem s) => new TagCombinationDto(s.TagSourceId, s.JsonValue)).ToArray(),
-				TagListHashCode = sourceEntity.TagListHashCode
+				TagCombinationListId = targetId,
+				TagCombinations = sourceEntity.Tags.Select((SourceTagSourceItem s) => new TagCombinationDto(s.Tags, s.Notes)).ToArray(),
+				CacheTimestamp = sourceEntity.Timestamp
 			};
 		}
 	}

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 
-namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBooks
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBooks
 {
     /// <summary>
     /// Records which time entries the plugin created for one project on one day. Index holds

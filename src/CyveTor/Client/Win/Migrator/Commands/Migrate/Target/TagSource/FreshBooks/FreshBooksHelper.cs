@@ -1,11 +1,12 @@
 using System.Dynamic;
 using System.Linq;
 using System.Threading;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
+using Newtonsoft.Json;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
 
-namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBooks
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBooks
 {
     public static class FreshBooksHelper
     {
@@ -20,11 +21,11 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBoo
         {
             // The cast throws if the settings are not FreshBooks settings, so only FreshBooks
             // instances may be passed in.
-            var freshBooksTagSourceSettings = (SourceFreshBooksTagSourceSettings) document.Settings;
+            var freshBooksTagSourceSettings = JsonConvert.DeserializeObject<SourceFreshBooksTagSourceSettings>(document.SerializedSettings);
 
             // Every stored projection is read, not only those linked to this instance, and all of
             // them end up under this instance's settings.
-            var documents = sourceDatabaseReader.ReadFreshBooksDailyTimeEntryPerProjectProjections(cancellationToken);
+            var documents = sourceDatabaseReader.GetFreshBooksDailyTimeEntryPerProjectDocuments(cancellationToken);
 
             var settings = new FreshBooksTagSourceSettings
             {
@@ -52,7 +53,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBoo
 
             // The document is changed in place and also returned, so the caller's reference
             // already holds the new settings.
-            document.Settings = settings.ToDynamic();
+            document.SerializedSettings = JsonConvert.SerializeObject(settings);
 
             return document;
         }

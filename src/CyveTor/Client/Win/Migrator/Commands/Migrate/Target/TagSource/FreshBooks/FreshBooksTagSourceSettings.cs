@@ -1,8 +1,8 @@
 using System;
-using Oblatix.CyveTor.Shared.TimeSheet;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
+using Oblatix.ManicTime.Shared.TimeSheet;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
 
-namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBooks
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshBooks
 {
     /// <summary>
     /// Serialized target settings for FreshBooks sync. The migrator fills every property from the

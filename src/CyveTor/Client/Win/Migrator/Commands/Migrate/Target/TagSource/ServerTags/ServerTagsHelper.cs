@@ -1,21 +1,22 @@
 using System.Dynamic;
-using CyveTor.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
+using Newtonsoft.Json;
+using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
 
-namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.ServerTags
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.ServerTags
 {
     public static class ServerTagsHelper
     {
         /// <summary>
-        /// Returns null when the source was recorded for a different product type, so the caller
-        /// can drop that instance.
+        /// Returns null when the source belongs to a server other than the primary one, so the
+        /// caller can drop that instance.
         /// </summary>
         public static SourceTagSourceInstanceDocument MigrateDocument(
             SourceTagSourceInstanceDocument document,
             MigrationInfo migrationInfo)
         {
-            var serverTagSourceSettings = (SourceServerTagSourceSettings) document.Settings;
+            var serverTagSourceSettings = JsonConvert.DeserializeObject<SourceServerTagSourceSettings>(document.SerializedSettings);
 
-            if (migrationInfo.ProductType != serverTagSourceSettings.ProductType)
+            if (migrationInfo.PrimarySourceServerId != serverTagSourceSettings.ServerId)
             {
                 return null;
             }
@@ -23,7 +24,7 @@ namespace CyveTor.Client.Win.Migrator.Commands.Migrate.Target.TagSource.ServerTa
             // Settings are rebuilt from scratch with an empty string, so no server-specific value
             // from the old settings is carried over.
             var newServerTagSourceSettings = new ServerTagSourceSettings(string.Empty);
-            document.Settings = newServerTagSourceSettings.ToDynamic();
+            document.SerializedSettings = JsonConvert.SerializeObject(newServerTagSourceSettings);
 
             return document;
         }

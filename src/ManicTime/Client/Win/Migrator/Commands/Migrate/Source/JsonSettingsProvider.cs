@@ -1,0 +1,20 @@
+using Newtonsoft.Json;
+
+namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
+{
+    /// <summary>
+    /// Serializer settings for the JSON documents the source keeps: missing members and nulls are
+    /// tolerated.
+    /// </summary>
+    public static class JsonSettingsProvider
+    {
+        public static JsonSerializerSettings GetSettings()
+        {
+            return new JsonSerializerSettings
+            {
+                MissingMemberHandling = MissingMemberHandling.Ignore,
+                NullValueHandling = NullValueHandling.Ignore
+            };
+        }
+    }
+}

@@ -1,0 +1,37 @@
+namespace Shared.Storage.Timesheets
+{
+    /// <summary>
+    /// One timesheet view as the target stores it, filled by TimesheetMigrator.
+    /// </summary>
+    public class Timesheet
+    {
+        public string Name { get; set; }
+
+        public string NameTranslationKey { get; set; }
+
+        /// <summary>
+        /// -1 when the source timesheet has no date range.
+        /// </summary>
+        public int DateRangeType { get; set; }
+
+        public string StartDate { get; set; }
+
+        public string EndDate { get; set; }
+
+        public int State { get; set; }
+
+        public int RoundingType { get; set; }
+
+        public int RoundingValue { get; set; }
+
+        public string RoundingDays { get; set; }
+
+        public string Tags { get; set; }
+
+        public bool Over24h { get; set; }
+
+        public bool IsTagsVisible { get; set; }
+
+        public bool IsDeleted { get; set; }
+    }
+}
