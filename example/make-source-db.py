@@ -38,9 +38,9 @@ def main(path):
         db.executescript(schema.read())
 
     db.executemany("insert into Timelines values (?,?,?,?,?,?,?,?,?)", [
-        (1, "ManicTime/Applications", "Applications", 1, "ManicTime/Applications", "ManicTime/Applications", "", 0, None),
-        (2, "ManicTime/ComputerUsage", "Computer usage", 2, "ManicTime/ComputerUsage", "ManicTime/ComputerUsage", "", 0, None),
-        (3, "ManicTime/Documents", "Documents", 3, "ManicTime/Documents", "ManicTime/Documents", "", 0, None),
+        (1, "Applications", "Applications", 1, "Applications", "Applications", "", 0, None),
+        (2, "ComputerUsage", "Computer usage", 2, "ComputerUsage", "ComputerUsage", "", 0, None),
+        (3, "Documents", "Documents", 3, "Documents", "Documents", "", 0, None),
     ])
     web, files = key_hash("DocumentFolder/WebSite"), key_hash("DocumentFolder/File")
     db.executemany("insert into Folders values (?,?,?,?,?)", [
@@ -48,11 +48,13 @@ def main(path):
         (3, 3, "Web sites", 0, web), (4, 3, "Files", 0, files),
     ])
     usage = ["Active", "Away", "SessionLocked", "PowerOff"]
+    # The key hashes of the four well-known computer-usage keys (ComputerUsageKeys.GetKeyHashFromKey).
+    usage_keys = ['MAfKEw2BQnT7uwXji861LQ', '/jAY7RjGlyA8qtVjvLosOA', 'iNr64jo5/Q/C9FQ5ZHR4lQ', 'D/S6+g7cwplU2//2UKQhKA']
     db.executemany("insert into Groups values (?,?,?,?,?,?,?,?,?,?,?)", [
         (1, 1, "Word", 255, None, None, 1, None, "winword.exe", 0, 0),
         (2, 1, "Excel", 65280, None, None, 1, None, "excel.exe", 0, 0),
         (3, 1, "Firefox", 16711680, None, None, 2, None, "firefox.exe", 0, 0),
-    ] + [(10 + i, 2, name, 0, None, None, None, None, key_hash("ManicTime/" + name), 0, 0) for i, name in enumerate(usage)])
+    ] + [(10 + i, 2, name, 0, None, None, None, None, usage_keys[i], 0, 0) for i, name in enumerate(usage)])
     db.executemany("insert into GroupListMembers values (?,?,?)", [(1, 1, 0), (1, 2, 1)])
     db.executemany("insert into Activities values (?,?,?,?,?,?,?,?,?,?)", [
         (1, 1, "Letter.docx", 1, None, day(9), day(9, 30), None, None, None),
@@ -62,7 +64,7 @@ def main(path):
         (5, 1, "example.org", 3, None, day(11, 30), day(12), '<TextData><TextDataValue Name="Url_Text">https://example.org</TextDataValue></TextData>', None, None),
         (6, 3, "example.org", None, None, day(11, 30), day(12), None, 3, web),
         (7, 3, "Report.docx", None, None, day(11), day(11, 30), None, 4, files),
-    ] + [(20 + i, 2, name, 10 + i, None, day(8 + i), day(9 + i), None, None, key_hash("ManicTime/" + name)) for i, name in enumerate(usage)])
+    ] + [(20 + i, 2, name, 10 + i, None, day(8 + i), day(9 + i), None, None, usage_keys[i]) for i, name in enumerate(usage)])
 
     state = {
         "SettingsSerialized": {"DatabaseId": "example", "InstanceName": "Default", "IsDefaultInstanceName": True},

@@ -28,17 +28,12 @@ public class StartTests
     {
         var directory = NewDirectory();
         Directory.CreateDirectory(directory);
-        var root = AppDomain.CurrentDomain.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "Migrator.sln")))
-        {
-            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-        }
         using (var connection = new SqliteConnection("Data Source=" + Path.Combine(directory, SourceFile)))
         {
             connection.Open();
             using (var command = connection.CreateCommand())
             {
-                command.CommandText = File.ReadAllText(Path.Combine(root, "example", "source-schema.sql"));
+                command.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "source-schema.sql"));
                 command.ExecuteNonQuery();
             }
         }
@@ -82,6 +77,7 @@ public class StartTests
         Assert.Contains("] 100", run.Item3);
         Assert.Equal(!tracked, run.Item2.Contains(ConsoleMessages.DeletingSourceDatabase));
         Assert.Equal(tracked, File.Exists(Path.Combine(source, SourceFile)));
+        Assert.True(File.Exists(Path.Combine(data, SourceFile + ".tmp.export.data")));
         using (var connection = new SqliteConnection("Data Source=" + Path.Combine(source, TargetFile)))
         {
             connection.Open();

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Diagnostics;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -90,6 +91,40 @@ public class TagSourceTests : IDisposable
         Assert.Equal(new[] { "a", "b" }, lists[0].TagCombinations.Single().Tags);
         Assert.Equal("n", lists[0].TagCombinations.Single().Notes);
         Assert.Equal("t4", lists[1].CacheTimestamp);
+    }
+
+    /// <summary>
+    /// The whole program: kept instances get new ids, lists are keyed by them, none for uncached ones.
+    /// </summary>
+    [Fact]
+    public void Job13_MigrateSavesKeptInstancesAndTheirListsUnderNewIds()
+    {
+        var directory = Path.Combine(Path.GetTempPath(), "tags-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(directory);
+        File.Copy(path, Path.Combine(directory, "ManicTime.sdf"));
+        var args = new[] { Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Migrator.exe"), "allowautoupgrade", "SourceDataDirectory=" + directory, "DataDirectory=" + directory + "-data" };
+        using (var process = Process.Start(new ProcessStartInfo("mono", string.Join(" ", args.Select(x => "\"" + x + "\""))) { UseShellExecute = false, RedirectStandardOutput = true }))
+        {
+            var output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            Assert.True(process.ExitCode == 0, output);
+        }
+
+        using (var connection = new SqliteConnection("Data Source=" + Path.Combine(directory, "ManicTimeCore.db")))
+        using (var command = connection.CreateCommand())
+        {
+            connection.Open();
+            command.CommandText = "select Type, [Key], Value from Documents where Type in ('TagSourceInstanceDocument', 'TagCombinationListDto') order by Type, Id";
+            var rows = new List<string[]>();
+            using (var reader = command.ExecuteReader())
+                while (reader.Read())
+                    rows.Add(new[] { reader.GetString(0), reader.GetString(1), reader.GetString(2) });
+            var instances = rows.Where(x => x[0] == "TagSourceInstanceDocument").ToDictionary(x => (string)Newtonsoft.Json.Linq.JObject.Parse(x[2])["Name"], x => x[1]);
+            Assert.Equal(new[] { "Kept server tags", "FreshBooks", "Plain" }, instances.Keys);
+            var lists = rows.Where(x => x[0] == "TagCombinationListDto").ToArray();
+            Assert.Equal(new[] { instances["Kept server tags"], instances["Plain"] }, lists.Select(x => x[1]));
+            Assert.Contains("\"t4\"", lists[1][2]);
+        }
     }
 
     [Fact]

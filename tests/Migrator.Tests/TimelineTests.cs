@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
+using ManicTime.Shared;
 using Mono.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using Shared.Storage.Timelines.ChangeLogs;
@@ -121,12 +122,12 @@ public class TimelineTests : IDisposable
         Assert.Equal(new[] { 1, 3, 4, 5, 6, 7, 8, 10, 11, 12 }, views.Select(x => (int)x["TimelineId"]).OrderBy(x => x));
         JObject application = views.Single(x => (int)x["TimelineId"] == 1);
         Assert.Equal(("Applications", "T1", 1, 60), ((string)application["SchemaName"], (string)application["DisplayName"], (int)application["DisplayOrder"], (int)application["UpdateInterval"]));
-        Assert.Equal("Work", (string)views.Single(x => (int)x["TimelineId"] == 4)["Properties"]["OutlookCalendar.CalendarName"]);
+        Assert.Equal("Work", (string)views.Single(x => (int)x["TimelineId"] == 4)["Properties"][Ids.Properties.OutlookCalendarCalendarName]);
         Assert.Equal("cal-1", (string)views.Single(x => (int)x["TimelineId"] == 6)["TimelineKey"]);
-        Assert.Equal("SkypeCalls", (string)views.Single(x => (int)x["TimelineId"] == 7)["SchemaName"]);
+        Assert.Equal(Ids.Timeline.SkypeCalls, (string)views.Single(x => (int)x["TimelineId"] == 7)["SchemaName"]);
         JObject server = views.Single(x => (int)x["TimelineId"] == 8);
         Assert.Equal(("parent", "Other:parent"), ((string)server["TimelineKey"], (string)server["SourceAddress"]));
-        Assert.Equal(2, (int)views.Single(x => (int)x["TimelineId"] == 12)["Properties"]["AutoTag.ApplyToDays"]);
+        Assert.Equal(2, (int)views.Single(x => (int)x["TimelineId"] == 12)["Properties"][Ids.Properties.AutoTagTimelineApplyToDays]);
     }
 
     [Fact]

@@ -46,7 +46,7 @@ namespace Shared.Storage.DocumentDb
         }
 
         /// <summary>
-        /// Ids always come from the store's sequence on create, so this only keeps the chain.
+        /// An id of 0 is always drawn from the store's sequence on create, so this only keeps the chain.
         /// </summary>
         public DocumentConfiguration<T> IsAutoIncrement()
         {

@@ -32,7 +32,12 @@ namespace Shared.Storage.DocumentDb
         {
             var configuration = GetConfiguration<T>();
             var type = typeof(T).Name;
-            var id = await sequence.NextAsync(transaction, "Documents." + type, cancellationToken).ConfigureAwait(false);
+            // A document that already holds an id keeps it; an id of 0 is drawn from the sequence.
+            var id = configuration.IdProperty == null ? 0 : Convert.ToInt32(configuration.IdProperty.GetValue(document));
+            if (id == 0)
+            {
+                id = await sequence.NextAsync(transaction, "Documents." + type, cancellationToken).ConfigureAwait(false);
+            }
             if (configuration.IdProperty != null && configuration.IdProperty.CanWrite)
             {
                 configuration.IdProperty.SetValue(document, id);
