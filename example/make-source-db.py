@@ -41,10 +41,15 @@ def main(path):
         (1, "Applications", "Applications", 1, "Applications", "Applications", "", 0, None),
         (2, "ComputerUsage", "Computer usage", 2, "ComputerUsage", "ComputerUsage", "", 0, None),
         (3, "Documents", "Documents", 3, "Documents", "Documents", "", 0, None),
+        # Plug-in timelines: their settings are JSON text data; a server timeline's address names a
+        # timeline id and the key of its parent (id:key:...).
+        (4, "Calendar", "Calendar", 4, "Calendar", "googlecalendar", "", 15,
+         '{"CalendarId": "calendar-1", "CalendarName": "Work", "Login": "user@example.org"}'),
+        (5, "Applications", "Team applications", 5, "Applications", "server", "1:team-applications:user:0", 60, None),
     ])
     web, files = key_hash("DocumentFolder/WebSite"), key_hash("DocumentFolder/File")
     db.executemany("insert into Folders values (?,?,?,?,?)", [
-        (1, 1, "Office", 255, None), (2, 1, "Browsers", 65280, None),
+        (1, 1, "Office", 255, "Office"), (2, 1, "Browsers", 65280, "Browsers"),
         (3, 3, "Web sites", 0, web), (4, 3, "Files", 0, files),
     ])
     usage = ["Active", "Away", "SessionLocked", "PowerOff"]
@@ -67,7 +72,9 @@ def main(path):
     ] + [(20 + i, 2, name, 10 + i, None, day(8 + i), day(9 + i), None, None, usage_keys[i]) for i, name in enumerate(usage)])
 
     state = {
-        "SettingsSerialized": {"DatabaseId": "example", "InstanceName": "Default", "IsDefaultInstanceName": True},
+        "SettingsSerialized": {"DatabaseId": "example", "InstanceName": "Default", "IsDefaultInstanceName": True,
+                               "TextStyle": 1, "MainWindowWidth": 300, "MainWindowHeight": 700,
+                               "FirstDayOfTimeSheetWeek": 1, "TimeSheetWeekOffset": 2},
         "TagShortcutsSerialized": [
             {"Tags": ["Client A", "Design"], "Notes": "", "IsBillable": True, "PinIndex": 0},
             {"Tags": ["Internal"], "Notes": "Meetings", "IsBillable": False, "PinIndex": 1},
@@ -88,7 +95,26 @@ def main(path):
                                      "PayrollItemItem": "Payroll", "PayrollItemText": "", "NotesItem": "Notes",
                                      "NotesText": "Notes", "BillableItem": "Billable", "Billable": 1},
     }
+    # Tag sources: server tags of the primary server (kept) and of another server (dropped), a
+    # FreshBooks source with its daily time entries, a plain one; caches for two of them.
+    instances = [
+        (1, "CalendarEventTagSource", "Server tags", {"ServerId": 1}),
+        (2, "CalendarEventTagSource", "Other server tags", {"ServerId": 2}),
+        (3, "BrowserUrlTagSource", "FreshBooks", {"EnableRounding": True, "RoundingPrecisionInMinutes": 15, "GroupByOption": 1,
+                                                  "ProjectModelItems": [{"ProjectId": "7", "Name": "Website"}]}),
+        (4, "Plain", "Plain", {"Value": "x"}),
+    ]
+    for doc_id, provider, name, settings in instances:
+        sync["TagSource.TagSourceInstanceDocument%d" % doc_id] = {
+            "DocumentId": doc_id, "ServiceProviderId": provider, "Name": name, "StartingTags": ["Client A"],
+            "IsApprovedTagSource": True, "SerializedSettings": json.dumps(settings)}
+    sync["FreshBooksDailyTimeEntryPerProject1"] = {"Date": "2024-03-04", "ProjectId": "7", "PluginOwnedTimeEntryIds": ["e1"]}
+    sync["FreshBooksDailyTimeEntryPerProject2"] = {"Date": "2024-03-05", "ProjectId": "7", "PluginOwnedTimeEntryIds": ["e2", "e3"]}
+    sync["TagSource.TagSourceInstanceDocumentCache1"] = {"TagSourceInstanceId": 1, "Timestamp": "1",
+                                                         "Tags": [{"Tags": ["Client A", "Design"], "Notes": "Review"}]}
+    sync["TagSource.TagSourceInstanceDocumentCache3"] = {"TagSourceInstanceId": 3, "Timestamp": "2", "Tags": [{"Tags": ["Website"]}]}
     db.executemany("insert into SyncData values (?,?)", [(k, json.dumps(v)) for k, v in sync.items()])
+    db.execute("insert into SYSTEM_SEQUENCES values ('ChangeLog', 42)")
 
     db.executemany("insert into StatisticsGroups values (?,?,?,?,?,?,?,?)", [
         (1, "Office", 0, 0, None, 0, 0, 1), (2, "Top", 1, 0, None, 0, 0, 1)])
@@ -96,13 +122,16 @@ def main(path):
         (1, "Word and Excel", 255, 1, "Group", 1, 1), (2, "Top 5", 0, 1, "Top", 2, 1)])
     db.execute("insert into GroupStatistics values (1, 'Or')")
     db.executemany("insert into GroupStatisticsGroup values (?,?,?,?)", [(1, 1, 1, None), (2, 1, 2, None), (3, 1, None, 2)])
-    db.execute("insert into TopStatistics values (2, 5, 'Group', 1)")
+    db.execute("insert into TopStatistics values (2, 5, '1', 1)")
 
     timesheets = [
         {"Name": "This week", "DateRangeViewSave": {"DateRangeType": 1, "From": 0, "To": 0},
          "RoundViewSave": {"EnableRounding": True, "RoundingPrecision": 15, "RoundingOption": 0, "NeverRoundToZero": True},
-         "TimelineSelectViewSave": {"SelectedTimelines": ["1"]}, "Filter": "Client A", "UseTimeFormat": True},
-        {"Name": "All", "UseTimeFormat": False},
+         "TimelineSelectViewSave": {"SelectedTimelines": ["1"]}, "Filter": "Client A", "UseTimeFormat": True,
+         "TotalByViewSave": 2, "ColumnsViewSave": {"IncludeComments": True, "ColumnTypes": [1, 3, 5]}},
+        {"Name": "All", "UseTimeFormat": False, "ColumnsViewSave": {"IncludeComments": False, "ColumnTypes": []},
+         "RoundViewSave": {"EnableRounding": False, "RoundingPrecision": 0, "RoundingOption": 0, "NeverRoundToZero": False},
+         "TimelineSelectViewSave": {"SelectedTimelines": []}},
     ]
     db.executemany("insert into TimeSheetAppearances values (?)", [(json.dumps(t),) for t in timesheets])
     db.executemany("insert into TagShortcuts values (?)", [
