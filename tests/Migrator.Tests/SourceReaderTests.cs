@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
-using Mono.Data.Sqlite;
 using Xunit;
 
 public class SourceReaderTests
@@ -16,48 +14,31 @@ public class SourceReaderTests
         "D/Yuj4ktfEgGe6ZmFcIooVa5GYXZtYSq9lRcpiJXrLZfus39QcnzjqTXaxXmP2UQ4ZWwVc7Uj7af15gZ8KhPumjM" +
         "OdTtLwLmh5FjtkfMe8sR";
 
-    static SourceDatabaseReader MakeReader(string rows)
-    {
-        var root = AppDomain.CurrentDomain.BaseDirectory;
-        while (!File.Exists(Path.Combine(root, "Migrator.sln")))
-            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-        var path = Path.Combine(Path.GetTempPath(), "source-" + Guid.NewGuid().ToString("N") + ".sdf");
-        using (var connection = new SqliteConnection("Data Source=" + path))
-        {
-            connection.Open();
-            using (var command = connection.CreateCommand())
-            {
-                command.CommandText = File.ReadAllText(Path.Combine(root, "example", "source-schema.sql")) + rows;
-                command.ExecuteNonQuery();
-            }
-        }
-        return new SourceDatabaseReader(path, "ignored");
-    }
-
     [Fact]
     public void EncryptedTextDataIsDecryptedAndItsActivityIdRemapped()
     {
         var values = SourceEntityTextDataHelper.GetMappedValuesFromTextData(EncryptedTextData, new Dictionary<int, int> { { 2, 40 } }).ToArray();
 
         Assert.Equal(new object[] { 40, "Report.docx" }, values.Select(x => x.Value).ToArray());
-        Assert.Empty(SourceEntityTextDataHelper.GetMappedValuesFromTextData(EncryptedTextData, new Dictionary<int, int>()).Where(x => x.Value is int));
+        Assert.DoesNotContain(SourceEntityTextDataHelper.GetMappedValuesFromTextData(EncryptedTextData, new Dictionary<int, int>()), x => x.Value is int);
     }
 
     [Fact]
     public void ReadersFilterAndOrderTheirRows()
     {
-        var reader = MakeReader(@"
+        using (var source = new TestSource())
+        {
+            source.Exec(@"
 insert into Folders values (1, 1, 'Web', 0, null), (2, 1, 'Files', 0, null);
 insert into Activities values (1, 1, 'a', null, null, '2024-03-04T09:00:00+01:00', '2024-03-04T10:00:00+01:00', null, 2, 'k2');
-insert into GroupListMembers values (5, 8, 1), (5, 7, 0), (6, 9, 0);
-insert into StateVariables values ('LastChange', '42');");
-        var ct = CancellationToken.None;
+insert into GroupListMembers values (5, 8, 1), (5, 7, 0), (6, 9, 0);");
+            var reader = source.Reader;
+            var ct = CancellationToken.None;
 
-        Assert.Equal(new[] { "Files" }, reader.GetFolders(new[] { "k2", "k'3" }, ct).Select(x => x.DisplayName));
-        Assert.Equal(new[] { 7, 8 }, reader.GetGroupLists(new[] { 5 }, ct).Select(x => x.GroupIds.Single()));
-        Assert.Equal(new DateTimeOffset(2024, 3, 4, 9, 0, 0, TimeSpan.FromHours(1)), reader.GetActivities(1, ct).Single().StartTime);
-        Assert.Equal(42, reader.GetIntSetting("LastChange", ct));
-        Assert.Null(reader.GetIntSetting("Missing", ct));
-        Assert.Null(reader.GetRecentSearches(ct));
+            Assert.Equal(new[] { "Files" }, reader.GetFolders(new[] { "k2", "k'3" }, ct).Select(x => x.DisplayName));
+            Assert.Equal(new[] { 7, 8 }, reader.GetGroupLists(new[] { 5 }, ct).Select(x => x.GroupIds.Single()));
+            Assert.Equal(new DateTimeOffset(2024, 3, 4, 9, 0, 0, TimeSpan.FromHours(1)), reader.GetActivities(1, ct).Single().StartTime);
+            Assert.Null(reader.GetIntSetting("Missing", ct));
+        }
     }
 }

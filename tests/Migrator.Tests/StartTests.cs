@@ -1,101 +1,43 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
-using ManicTime.Client.Win.Migrator;
 using ManicTime.Client.Win.Migrator.Commands.Migrate;
 using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
-using Mono.Data.Sqlite;
 using Xunit;
 
+// Jobs 1-4 and 15: the start path, on a source with the readers' tables and no rows.
+[Collection(TestSource.InProcess)]
 public class StartTests
 {
-    const string SourceFile = "ManicTime.sdf";
-    const string TargetFile = "ManicTimeCore.db";
-
-    static string NewDirectory()
-    {
-        return Path.Combine(Path.GetTempPath(), "migrator-" + Guid.NewGuid().ToString("N"));
-    }
-
-    /// <summary>
-    /// A source database with the readers' tables (example/source-schema.sql) and no rows.
-    /// </summary>
-    static string MakeSource()
-    {
-        var directory = NewDirectory();
-        Directory.CreateDirectory(directory);
-        using (var connection = new SqliteConnection("Data Source=" + Path.Combine(directory, SourceFile)))
-        {
-            connection.Open();
-            using (var command = connection.CreateCommand())
-            {
-                command.CommandText = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "source-schema.sql"));
-                command.ExecuteNonQuery();
-            }
-        }
-        return directory;
-    }
-
-    static Tuple<int, string, string> Run(params string[] args)
-    {
-        var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Migrator.exe");
-        var info = new ProcessStartInfo("mono", string.Join(" ", new[] { exe }.Concat(args).Select(a => "\"" + a + "\"")))
-        {
-            UseShellExecute = false,
-            RedirectStandardOutput = true,
-            RedirectStandardError = true
-        };
-        using (var process = Process.Start(info))
-        {
-            var error = process.StandardError.ReadToEndAsync();
-            var output = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            return Tuple.Create(process.ExitCode, output, error.Result);
-        }
-    }
-
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
     public void MigrateBuildsTargetBesideSource(bool tracked)
     {
-        var source = MakeSource();
-        var data = NewDirectory();
-        var args = new[] { "allowautoupgrade", "SourceDataDirectory=" + source, "DataDirectory=" + data };
-
-        var run = Run(tracked ? args.Concat(new[] { "TrackedDataDatabasePath=" + SourceFile }).ToArray() : args);
-
-        Assert.True(run.Item1 == 0, run.Item2 + run.Item3);
-        foreach (var message in new[] { ConsoleMessages.SourceDatabaseVerified, ConsoleMessages.CopyingSourceDatabase, ConsoleMessages.MovingTargetDatabase, ConsoleMessages.MigrationCompleted })
+        using (var source = new TestSource())
         {
-            Assert.Contains(message, run.Item2);
-        }
-        Assert.Contains("] 100", run.Item3);
-        Assert.Equal(!tracked, run.Item2.Contains(ConsoleMessages.DeletingSourceDatabase));
-        Assert.Equal(tracked, File.Exists(Path.Combine(source, SourceFile)));
-        Assert.True(File.Exists(Path.Combine(data, SourceFile + ".tmp.export.data")));
-        using (var connection = new SqliteConnection("Data Source=" + Path.Combine(source, TargetFile)))
-        {
-            connection.Open();
-            using (var command = connection.CreateCommand())
+            var run = tracked ? source.Migrate("TrackedDataDatabasePath=" + TestSource.SourceFile) : source.Migrate();
+
+            foreach (var message in new[] { ConsoleMessages.SourceDatabaseVerified, ConsoleMessages.CopyingSourceDatabase, ConsoleMessages.MovingTargetDatabase, ConsoleMessages.MigrationCompleted })
             {
-                command.CommandText = "SELECT COUNT(*) FROM sqlite_master WHERE type = 'table'";
-                Assert.True(Convert.ToInt32(command.ExecuteScalar()) > 0);
+                Assert.Contains(message, run.Item2);
             }
+            Assert.Contains("] 100", run.Item3);
+            Assert.Equal(!tracked, run.Item2.Contains(ConsoleMessages.DeletingSourceDatabase));
+            Assert.Equal(tracked, File.Exists(source.SourcePath));
+            Assert.True(File.Exists(Path.Combine(source.DataFolder, TestSource.SourceFile + ".tmp.export.data")));
+            Assert.NotEmpty(source.Query("SELECT * FROM sqlite_master WHERE type = 'table'"));
         }
     }
 
     [Fact]
     public void UnknownCommandExitsOneAndCreatesNothing()
     {
-        var source = NewDirectory();
-        var data = NewDirectory();
+        var source = TestSource.NewFolder();
+        var data = TestSource.NewFolder();
 
-        var run = Run("frobnicate", "SourceDataDirectory=" + source, "DataDirectory=" + data);
+        var run = TestSource.Run("frobnicate", "SourceDataDirectory=" + source, "DataDirectory=" + data);
 
         Assert.Equal(1, run.Item1);
         Assert.False(Directory.Exists(source) || Directory.Exists(data));
@@ -104,16 +46,17 @@ public class StartTests
     [Fact]
     public void MissingSourceGivesErrorNamingThePath()
     {
-        var source = NewDirectory();
-        Directory.CreateDirectory(source);
-        var data = NewDirectory();
+        using (var source = new TestSource())
+        {
+            File.Delete(source.SourcePath);
 
-        var run = Run("allowautoupgrade", "SourceDataDirectory=" + source, "DataDirectory=" + data);
+            var run = TestSource.Run(source.Arguments);
 
-        Assert.NotEqual(0, run.Item1);
-        Assert.Contains(ConsoleMessages.SourceDatabaseNotFoundPrefix + Path.Combine(source, SourceFile), run.Item2);
-        Assert.Empty(Directory.GetFileSystemEntries(source));
-        Assert.False(Directory.Exists(data));
+            Assert.NotEqual(0, run.Item1);
+            Assert.Contains(ConsoleMessages.SourceDatabaseNotFoundPrefix + source.SourcePath, run.Item2);
+            Assert.Empty(Directory.GetFileSystemEntries(source.Folder));
+            Assert.False(Directory.Exists(source.DataFolder));
+        }
     }
 
     /// <summary>
@@ -122,28 +65,26 @@ public class StartTests
     [Fact]
     public void CancelStopsWithCancellationCodeAndMovesNoTarget()
     {
-        var source = MakeSource();
-        var data = NewDirectory();
-        var cancellation = new CancellationTokenSource();
-        var console = Console.Out;
-        Console.SetOut(new CancelOnLine(ConsoleMessages.CopyingSourceDatabase, cancellation));
-        MigrationResult.Completed = false;
-        int result;
-        try
+        using (var source = new TestSource())
         {
-            var runAsync = typeof(Globals).Assembly.GetType("Program").GetMethod("RunAsync", BindingFlags.NonPublic | BindingFlags.Static);
-            var args = new[] { "allowautoupgrade", "SourceDataDirectory=" + source, "DataDirectory=" + data };
-            result = ((Task<int>)runAsync.Invoke(null, new object[] { args, cancellation.Token })).Result;
-        }
-        finally
-        {
-            Console.SetOut(console);
-            Environment.ExitCode = 0;
-        }
+            var cancellation = new CancellationTokenSource();
+            var console = Console.Out;
+            Console.SetOut(new CancelOnLine(ConsoleMessages.CopyingSourceDatabase, cancellation));
+            MigrationResult.Completed = false;
+            int result;
+            try
+            {
+                result = TestSource.RunInProcess(source.Arguments, cancellation.Token);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
 
-        Assert.Equal(2, result);
-        Assert.False(File.Exists(Path.Combine(source, TargetFile)));
-        Assert.True(File.Exists(Path.Combine(source, SourceFile)));
+            Assert.Equal(2, result);
+            Assert.False(File.Exists(source.TargetPath));
+            Assert.True(File.Exists(source.SourcePath));
+        }
     }
 
     class CancelOnLine : StringWriter

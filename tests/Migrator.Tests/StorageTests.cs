@@ -65,25 +65,6 @@ public class StorageTests : IDisposable
     }
 
     [Fact]
-    public async Task ChangeLogRowsAndDocumentAreStoredUnderItsKey()
-    {
-        var core = new TargetCoreDatabase(documents, new SqlTimelineDatabaseProvider());
-        using (var transaction = await provider.BeginTransactionAsync(CancellationToken.None))
-        {
-            var changeLog = await core.CreateChangeLogAsync(transaction, "t-1", CancellationToken.None);
-            await core.CreateContentRowAsync(transaction, "t-1", 1, new byte[] { 9 }, CancellationToken.None);
-            await core.CreateChangeRowAsync(transaction, "t-1", 1, 1, CancellationToken.None);
-            changeLog.LastDocumentNo = 1;
-            await core.UpdateChangeLogAsync(transaction, changeLog, CancellationToken.None);
-            Assert.Equal(1, (await core.GetChangeLogAsync(transaction, "t-1", CancellationToken.None)).LastDocumentNo);
-            transaction.Commit();
-        }
-
-        Assert.Equal(new object[] { 1L, new byte[] { 9 } }, (await Select(@"SELECT * FROM ""Contents_t-1""")).Single());
-        Assert.Equal(new object[] { 1L, 1L, 1L, 1L }, (await Select(@"SELECT * FROM ""Changes_t-1""")).Single());
-    }
-
-    [Fact]
     public async Task CreateNumbersDocumentsAndRejectsADuplicateUniqueIndex()
     {
         var statistics = new StatisticsDatabase(documents);

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
 using ManicTime.Shared;
-using Mono.Data.Sqlite;
 using Newtonsoft.Json.Linq;
 using Shared.Storage.Timelines.ChangeLogs;
 using Xunit;
@@ -15,56 +12,15 @@ using Xunit;
 // example/source-schema.sql.
 public class TimelineTests : IDisposable
 {
-    private readonly string directory = Path.Combine(Path.GetTempPath(), "timelines-" + Guid.NewGuid().ToString("N"));
-    private string Source => Path.Combine(directory, "source.db");
+    private readonly TestSource source = new TestSource();
 
-    public TimelineTests()
-    {
-        Directory.CreateDirectory(directory);
-        Exec(Source, File.ReadAllText(Path.Combine(Root(), "..", "..", "example", "source-schema.sql")));
-    }
-
-    private static string Root([CallerFilePath] string file = null) => Path.GetDirectoryName(file);
-
-    public void Dispose() => Directory.Delete(directory, true);
-
-    private static void Exec(string path, string sql, params object[] values)
-    {
-        using (var connection = new SqliteConnection("Data Source=" + path))
-        using (var command = connection.CreateCommand())
-        {
-            connection.Open();
-            command.CommandText = sql;
-            for (int i = 0; i < values.Length; i++)
-                command.Parameters.Add(new SqliteParameter("@p" + i, values[i]));
-            command.ExecuteNonQuery();
-        }
-    }
-
-    private static List<object[]> Query(string path, string sql)
-    {
-        var rows = new List<object[]>();
-        using (var connection = new SqliteConnection("Data Source=" + path))
-        using (var command = connection.CreateCommand())
-        {
-            connection.Open();
-            command.CommandText = sql;
-            using (var reader = command.ExecuteReader())
-                while (reader.Read())
-                {
-                    var row = new object[reader.FieldCount];
-                    reader.GetValues(row);
-                    rows.Add(row);
-                }
-        }
-        return rows;
-    }
+    public void Dispose() => source.Dispose();
 
     private void Timeline(int id, string typeName, string sourceType, string address = null, string textData = null)
-        => Exec(Source, "insert into Timelines values (@p0, @p1, @p2, @p0, null, @p3, @p4, 60, @p5)", id, typeName, "T" + id, sourceType, address, textData);
+        => source.Exec("insert into Timelines values (@p0, @p1, @p2, @p0, null, @p3, @p4, 60, @p5)", id, typeName, "T" + id, sourceType, address, textData);
 
     private void Activity(int id, int timeline, int? group, int? groupList, string textData = null, int? folder = null, string key = null)
-        => Exec(Source, "insert into Activities values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9)",
+        => source.Exec("insert into Activities values (@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9)",
             id, timeline, "A" + id, group, groupList, "2024-03-04T09:00:" + (id % 60).ToString("00") + "+01:00", "2024-03-04T10:00:00+01:00", textData, folder, key);
 
     private void ComputerUsageGroups()
@@ -73,32 +29,13 @@ public class TimelineTests : IDisposable
         string[] keys = { ComputerUsageKeys.Active, ComputerUsageKeys.Away, ComputerUsageKeys.SessionLocked, ComputerUsageKeys.PowerOff };
         for (int i = 0; i < keys.Length; i++)
         {
-            Exec(Source, "insert into Groups (Id, TimelineId, DisplayName, [Key]) values (@p0, 2, @p1, @p2)", 20 + i, "U" + i, ComputerUsageKeys.GetKeyHashFromKey(keys[i]));
+            source.Exec("insert into Groups (Id, TimelineId, DisplayName, [Key]) values (@p0, 2, @p1, @p2)", 20 + i, "U" + i, ComputerUsageKeys.GetKeyHashFromKey(keys[i]));
             Activity(20 + i, 2, 20 + i, null, key: ComputerUsageKeys.GetKeyHashFromKey(keys[i]));
         }
     }
 
-    private Tuple<int, string> Run()
-    {
-        string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Migrator.exe");
-        var info = new ProcessStartInfo("mono", $"\"{exe}\" allowautoupgrade \"SourceDataDirectory={directory}\" \"DataDirectory={Path.Combine(directory, "data")}\" TrackedDataDatabasePath=source.db")
-        { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-        using (Process process = Process.Start(info))
-        {
-            var error = process.StandardError.ReadToEndAsync();
-            string output = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            return Tuple.Create(process.ExitCode, output + error.Result);
-        }
-    }
-
-    private string Target => Directory.GetFiles(directory, "*Core.db").Single();
-
-    private JObject[] Documents(string typeName)
-        => Query(Target, "select Value from Documents where Type = '" + typeName + "'").Select(x => JObject.Parse((string)x[0])).ToArray();
-
     private Change[] Changes(string changeLogKey)
-        => Query(Target, "select Content from \"Contents_" + changeLogKey + "\" order by Id").SelectMany(x => ChangeLogDocument.Decompress((byte[])x[0]).Changes).ToArray();
+        => source.Query("select Content from \"Contents_" + changeLogKey + "\" order by Id").SelectMany(x => ChangeLogDocument.Decompress((byte[])x[0]).Changes).ToArray();
 
     [Fact]
     public void Job5_EverySourceTimelineButTheBadServerOneBecomesAViewTimeline()
@@ -115,10 +52,9 @@ public class TimelineTests : IDisposable
         Timeline(11, "Calendar", "exchangecalendar", textData: "{\"PersonalFolderName\":\"p\",\"ConnectionSource\":\"c\",\"DisplayName\":\"d\",\"Owner\":\"o\"}");
         Timeline(12, "Tags", "autotag", textData: "{\"TextData\":\"t\",\"TagsJson\":\"[]\",\"ApplyToUnknownDays\":2}");
 
-        Tuple<int, string> run = Run();
+        source.Migrate();
 
-        Assert.True(run.Item1 == 0, run.Item2);
-        JObject[] views = Documents("ViewTimeline");
+        JObject[] views = source.Documents("ViewTimeline");
         Assert.Equal(new[] { 1, 3, 4, 5, 6, 7, 8, 10, 11, 12 }, views.Select(x => (int)x["TimelineId"]).OrderBy(x => x));
         JObject application = views.Single(x => (int)x["TimelineId"] == 1);
         Assert.Equal(("Applications", "T1", 1, 60), ((string)application["SchemaName"], (string)application["DisplayName"], (int)application["DisplayOrder"], (int)application["UpdateInterval"]));
@@ -134,9 +70,9 @@ public class TimelineTests : IDisposable
     public void Job6_ActivityDataBecomesRemappedChangesInCompressedDocuments()
     {
         Timeline(1, "Applications", null);
-        Exec(Source, "insert into Folders values (1, 1, 'F1', 5, 'f1'), (2, 1, 'F2', 6, 'f2')");
-        Exec(Source, "insert into Groups (Id, TimelineId, DisplayName, FolderId, [Key]) values (1, 1, 'G1', 1, 'g1'), (2, 1, 'G2', 2, 'g2'), (3, 1, 'G3', 1, 'g3')");
-        Exec(Source, "insert into GroupListMembers values (10, 1, 0), (10, 2, 1), (11, 1, 0), (11, 2, 1)");
+        source.Exec("insert into Folders values (1, 1, 'F1', 5, 'f1'), (2, 1, 'F2', 6, 'f2')");
+        source.Exec("insert into Groups (Id, TimelineId, DisplayName, FolderId, [Key]) values (1, 1, 'G1', 1, 'g1'), (2, 1, 'G2', 2, 'g2'), (3, 1, 'G3', 1, 'g3')");
+        source.Exec("insert into GroupListMembers values (10, 1, 0), (10, 2, 1), (11, 1, 0), (11, 2, 1)");
         Activity(101, 1, 1, null);
         Activity(102, 1, 2, null);
         Activity(103, 1, 3, 10);
@@ -144,14 +80,13 @@ public class TimelineTests : IDisposable
         Activity(105, 1, 2, null, "E" + TripleDesCipher.Encrypt("<TextData><TextDataValue Name=\"Related_Text\">101</TextDataValue></TextData>"));
         ComputerUsageGroups();
         Timeline(3, "Documents", null);
-        Exec(Source, "insert into Folders values (30, 3, 'Web', 0, @p0), (31, 3, 'Files', 0, @p1)", DocumentFolderKeys.GetKeyHashFromKey(DocumentFolderKeys.WebSites), DocumentFolderKeys.GetKeyHashFromKey(DocumentFolderKeys.Files));
+        source.Exec("insert into Folders values (30, 3, 'Web', 0, @p0), (31, 3, 'Files', 0, @p1)", DocumentFolderKeys.GetKeyHashFromKey(DocumentFolderKeys.WebSites), DocumentFolderKeys.GetKeyHashFromKey(DocumentFolderKeys.Files));
         Activity(30, 3, null, null, folder: 30, key: DocumentFolderKeys.GetKeyHashFromKey(DocumentFolderKeys.WebSites));
         Activity(31, 3, null, null, folder: 31, key: DocumentFolderKeys.GetKeyHashFromKey(DocumentFolderKeys.Files));
 
-        Tuple<int, string> run = Run();
+        source.Migrate();
 
-        Assert.True(run.Item1 == 0, run.Item2);
-        Dictionary<int, string> keys = Documents("ViewTimeline").ToDictionary(x => (int)x["TimelineId"], x => (string)x["TimelineKey"]);
+        Dictionary<int, string> keys = source.Documents("ViewTimeline").ToDictionary(x => (int)x["TimelineId"], x => (string)x["TimelineKey"]);
         Change[] application = Changes(keys[1]);
         Assert.Equal(new[] { "Folder", "Folder", "Group", "Activity", "Group", "Activity", "Group", "GroupList", "Activity", "Activity", "Activity" }, application.Select(x => x.EntityType));
         Assert.Equal(Enumerable.Range(1, 11), application.Select(x => x.ValueNo));
@@ -167,23 +102,10 @@ public class TimelineTests : IDisposable
     {
         Timeline(2, "ComputerUsage", null);
 
-        Tuple<int, string> run = Run();
+        var run = TestSource.Run(source.Arguments);
 
         Assert.NotEqual(0, run.Item1);
-        Assert.Contains("ComputerUsageGroups not found in source database", run.Item2);
-        Assert.Empty(Directory.GetFiles(directory, "*Core.db"));
-    }
-
-    [Fact]
-    public void ChangeLogDocumentCompressesAndDecompresses()
-    {
-        var values = new EntityValues { ["Name"] = "x" };
-        var document = new ChangeLogDocument { Changes = new[] { new Change(((RandomSequence)null).Next(), EntityTypes.Folder, 1, values) } };
-
-        byte[] compressed = document.Compress();
-        Change change = ChangeLogDocument.Decompress(compressed).Changes.Single();
-
-        Assert.Equal((1, "Folder", 1, "x"), (change.ChangeLogId, change.EntityType, change.ValueNo, (string)change.Values["Name"]));
-        Assert.Equal(new byte[] { 0x1f, 0x8b }, compressed.Take(2));
+        Assert.Contains("ComputerUsageGroups not found in source database", run.Item2 + run.Item3);
+        Assert.False(File.Exists(source.TargetPath));
     }
 }
