@@ -95,11 +95,12 @@ def main(path):
                                      "PayrollItemItem": "Payroll", "PayrollItemText": "", "NotesItem": "Notes",
                                      "NotesText": "Notes", "BillableItem": "Billable", "Billable": 1},
     }
-    # Tag sources: server tags of the primary server (kept) and of another server (dropped), a
-    # FreshBooks source with its daily time entries, a plain one; caches for two of them.
+    # Tag sources: server tags of this source's product type (kept; the settings name none, so 0)
+    # and of another one (dropped), a FreshBooks source with its daily time entries, a plain one;
+    # caches for two of them.
     instances = [
-        (1, "CalendarEventTagSource", "Server tags", {"ServerId": 1}),
-        (2, "CalendarEventTagSource", "Other server tags", {"ServerId": 2}),
+        (1, "CalendarEventTagSource", "Server tags", {"ServerId": 1, "ProductType": 0}),
+        (2, "CalendarEventTagSource", "Other product's server tags", {"ServerId": 2, "ProductType": 1}),
         (3, "BrowserUrlTagSource", "FreshBooks", {"EnableRounding": True, "RoundingPrecisionInMinutes": 15, "GroupByOption": 1,
                                                   "ProjectModelItems": [{"ProjectId": "7", "Name": "Website"}]}),
         (4, "Plain", "Plain", {"Value": "x"}),

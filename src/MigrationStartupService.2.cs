@@ -15,7 +15,7 @@ internal partial class MigrationStartupService : IStartupService
     /// <summary>
     /// Turns source activities into ordered changes, writing each referenced folder, group and
     /// group list before the entity that uses it. The remapping dictionaries and the sequence and
-    /// value-number counters carry over between calls, so entries made by earlier timelines are
+    /// value-number counters carry over between calls, so entries made by earlier batches are
     /// reused.
     /// </summary>
     private Change[] BuildChangeLogs(

@@ -13,6 +13,7 @@ internal partial class MigrationStartupService : IStartupService
     private const string MainWindowHeightKey = "MainWindowHeight";
     private const string FirstDayOfTimeSheetWeekKey = "FirstDayOfTimeSheetWeek";
     private const string TimeSheetWeekOffsetKey = "TimeSheetWeekOffset";
+    private const string ProductTypeKey = "ProductType";
     private const int MinimumMainWindowWidth = 640;
     private const int MinimumMainWindowHeight = 480;
 
@@ -23,14 +24,16 @@ internal partial class MigrationStartupService : IStartupService
 
     /// <summary>
     /// Gives each source server its target id and marks the primary one: the server that tags are
-    /// synchronized from, or else the first. Settings and tag sources read these later.
+    /// synchronized from, or else the first (by id). Takes the product type from the source
+    /// settings. Settings and tag sources read these later.
     /// </summary>
     private Task LoadMigrationInfoAsync(MigrationInfo migrationInfo, CancellationToken ct)
     {
-        var servers = sourceReader.ReadServers(ct).ToArray();
+        var servers = sourceReader.ReadServers(ct).OrderBy(x => x.ServerId).ToArray();
         foreach (var server in servers)
             migrationInfo.SourceServerIdToTargetServerIdMap.Add(server.ServerId, Guid.NewGuid().ToString());
         migrationInfo.SetPrimaryServer((servers.FirstOrDefault(x => x.SyncTagsFromServer) ?? servers.FirstOrDefault())?.ServerId);
+        migrationInfo.ProductType = Convert.ToInt32(sourceReader.GetSettings(ct).FirstOrDefault(x => x.Key == ProductTypeKey).Value);
         return Task.FromResult(true);
     }
 

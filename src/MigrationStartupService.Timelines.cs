@@ -74,9 +74,11 @@ internal partial class MigrationStartupService : IStartupService
                     migrationInfo.SystemTimelineIds[sourceTimeline.TimelineId] = viewTimeline.TimelineKey;
                     migrationInfo.TargetState.ViewTimelines.Add(viewTimeline);
 
-                    Timeline timeline = await targetCoreDatabase.CreateTimelineAsync(migrationTransaction, timelineKey, sourceTimeline.TypeName, cancellationToken).ConfigureAwait(false);
+                    // The change log follows the view timeline, whose key and schema a plug-in may replace.
+                    Timeline timeline = await targetCoreDatabase.CreateTimelineAsync(migrationTransaction, viewTimeline.TimelineKey, viewTimeline.SchemaName, cancellationToken).ConfigureAwait(false);
                     long doneBefore = done;
-                    Tuple<ChangeLog, EntityKeyItem[]> lastChangeLog = await MigrateTimelineChangeLogAsync(timeline, migrationTransaction, sourceTimeline, activityRemapping, count => progress(doneBefore + count), cancellationToken).ConfigureAwait(false);
+                    // Changes count folders and groups too: a timeline reports no more than its activities.
+                    Tuple<ChangeLog, EntityKeyItem[]> lastChangeLog = await MigrateTimelineChangeLogAsync(timeline, migrationTransaction, sourceTimeline, activityRemapping, count => progress(doneBefore + Math.Min(count, activityCounts[sourceTimeline])), cancellationToken).ConfigureAwait(false);
                     done += activityCounts[sourceTimeline];
 
                     await targetCoreDatabase.CreateChangeLogIndexAsync(migrationTransaction, new ChangeLogIndex { ChangeLogKey = timeline.Key, Items = lastChangeLog.Item2 }, cancellationToken).ConfigureAwait(false);
@@ -91,7 +93,7 @@ internal partial class MigrationStartupService : IStartupService
 
     /// <summary>
     /// Migrates one timeline's folders, groups, group lists and activities into its change log;
-    /// returns what was written and the activities' entity keys.
+    /// returns the activities' entity keys.
     /// </summary>
     private async Task<Tuple<ChangeLog, EntityKeyItem[]>> MigrateTimelineChangeLogAsync(Timeline timeline, IDatabaseTransaction transaction, SourceTimeline sourceTimeline, Dictionary<int, int> activityRemapping, Action<long> progressCallback, CancellationToken cancellationToken)
     {
@@ -155,15 +157,7 @@ internal partial class MigrationStartupService : IStartupService
             changeLog.LastDocumentNo = last.Item1;
             await targetCoreDatabase.UpdateChangeLogAsync(transaction, changeLog, cancellationToken).ConfigureAwait(false);
             progressCallback(context.totalCount);
-            var result = new ChangeLog
-            {
-                Key = changeLog.Key,
-                LastDocumentNo = last.Item1,
-                LastSequence = lastSequence?.Number ?? 0,
-                LastValueNo = counter,
-                InsertedCount = context.totalCount
-            };
-            return Tuple.Create(result, context.entityKeys.ToArray());
+            return Tuple.Create(new ChangeLog(), context.entityKeys.ToArray());
         }
     }
 

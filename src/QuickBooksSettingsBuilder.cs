@@ -24,44 +24,17 @@ internal class QuickBooksSettingsBuilder
         // they had in the source.
         var quickBooksSettings = new QuickBooksSettings();
 
-        quickBooksSettings.CustomerField =
-            settings.JobItem;
-
-        quickBooksSettings.ExportMode =
-            settings.Billable;
-
-        quickBooksSettings.ExportModifiers =
-            settings.BillableItem;
-
-        quickBooksSettings.IntegrationType =
-            settings.EmployeeItem;
-
         quickBooksSettings.PayrollItemField =
             settings.PayrollItemItem;
 
         quickBooksSettings.ProjectField =
-            settings.JobText;
+            settings.JobItem;
 
         quickBooksSettings.ProjectLevel =
             settings.IsItemUnderJob;
 
         quickBooksSettings.ServiceItemField =
             settings.ServiceItemItem;
-
-        quickBooksSettings.TagField =
-            settings.NotesItem;
-
-        quickBooksSettings.TimeSplit =
-            settings.ServiceItemText;
-
-        quickBooksSettings.TimezoneKind =
-            settings.EmployeeText;
-
-        quickBooksSettings.TimezoneOffset =
-            settings.PayrollItemText;
-
-        quickBooksSettings.Version =
-            settings.NotesText;
 
         return quickBooksSettings;
     }

@@ -35,15 +35,9 @@ internal static class TimesheetMigrator
         target.StartDate = sourceTimeSheetDate?.From.ToString();
         target.EndDate = sourceTimeSheetDate?.To.ToString();
 
-        target.State = (int) sourceTimeSheet.TotalByViewSave;
-        target.RoundingType = (int) sourceTimeSheet.RoundViewSave.RoundingOption;
+        target.RoundingType = sourceTimeSheet.RoundViewSave.EnableRounding ? (int) sourceTimeSheet.RoundViewSave.RoundingOption : -1;
         target.RoundingValue = sourceTimeSheet.RoundViewSave.RoundingPrecision;
-        // Days are joined with ";", for example 1, 3 and 5 become "1;3;5".
-        target.RoundingDays = string.Join<int>(";", sourceTimeSheet.ColumnsViewSave.ColumnTypes);
         target.Tags = string.Join(";", GetIds(sourceTimeSheet.TimelineSelectViewSave.SelectedTimelines, migrationInfo));
-
-        target.Over24h = sourceTimeSheet.UseTimeFormat;
-        target.IsTagsVisible = sourceTimeSheet.ColumnsViewSave.IncludeComments;
 
         target.Name = sourceTimeSheet.Name;
         target.NameTranslationKey = sourceTimeSheet.NameTranslationKey;

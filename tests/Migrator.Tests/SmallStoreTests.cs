@@ -24,15 +24,15 @@ public class SmallStoreTests : IClassFixture<SmallStoreTests.Migrated>
             Source.Exec("insert into GroupStatisticsGroup (GroupStatisticsGroupId, GroupStatisticsId, GroupId, FolderId) values (1, 10, 1, null), (2, 10, 2, null), (3, 10, null, 1)");
             Source.Exec("insert into TopStatistics (TopStatisticsId, TopCount, TopType, FolderId) values (20, 5, '2', 1)");
             Source.Exec("insert into TimeSheetAppearances (Data) values (@p0), (@p1)",
-                "{\"Name\":\"Week\",\"DateRangeViewSave\":{\"DateRangeType\":1,\"From\":3,\"To\":9},\"RoundViewSave\":{\"RoundingPrecision\":15,\"RoundingOption\":0},"
-                + "\"ColumnsViewSave\":{\"ColumnTypes\":[1,3,5]},\"TimelineSelectViewSave\":{\"SelectedTimelines\":[\"1\",\"2\",\"3\",\"7/Remote\",\"8/Gone\",\"99\"]}}",
-                "{\"Name\":\"All\",\"RoundViewSave\":{},\"ColumnsViewSave\":{\"ColumnTypes\":[]},\"TimelineSelectViewSave\":{\"SelectedTimelines\":[]}}");
+                "{\"Name\":\"Week\",\"DateRangeViewSave\":{\"DateRangeType\":1,\"From\":3,\"To\":9},\"RoundViewSave\":{\"EnableRounding\":true,\"RoundingPrecision\":15,\"RoundingOption\":1},"
+                + "\"TimelineSelectViewSave\":{\"SelectedTimelines\":[\"1\",\"2\",\"3\",\"7/Remote\",\"8/Gone\",\"99\"]}}",
+                "{\"Name\":\"All\",\"RoundViewSave\":{\"RoundingOption\":2},\"TimelineSelectViewSave\":{\"SelectedTimelines\":[]}}");
             State("LastActiveTagController", "{\"Name\":\"Active\"}");
             State("LastStopwatchTag", "{\"Tags\":[\"a\"],\"Notes\":\"n\"}");
             State("LastTimerDurations", "{\"LastDurations\":{\"a\":\"00:25:00\",\"b\":\"00:05:00\"}}");
             Sync("LastPomodoroTag", "{\"WorkTypedJson\":\"w\",\"WorkTimerState\":\"1\",\"BreakTypedJson\":\"b\",\"BreakTimerState\":\"2\"}");
             Sync("RecentSearches", "{\"Searches\":[{\"SearchText\":\"x\",\"TimelineId\":1},{\"SearchText\":\"y\",\"TimelineId\":1},{\"SearchText\":\"z\",\"TimelineId\":42}]}");
-            Sync("QuickBooksExportSettings", "{\"JobItem\":\"job\",\"PayrollItemItem\":\"pay\",\"IsItemUnderJob\":true,\"Billable\":2}");
+            Sync("QuickBooksExportSettings", "{\"JobItem\":\"job\",\"ServiceItemItem\":\"item\",\"PayrollItemItem\":\"pay\",\"IsItemUnderJob\":true}");
             Source.Exec("insert into TagShortcuts (Data) values (@p0), (@p1)", "{\"TagGroups\":[\"a\"],\"Notes\":\"n\",\"Key\":\"q\"}", "{\"TagGroups\":[\"b\"],\"Key\":\"w\"}");
             State("TagShortcutsSerialized", "[{\"Tags\":[\"a\"],\"Notes\":\"\",\"IsBillable\":true,\"PinIndex\":0},{\"Tags\":[\"b\"],\"Notes\":\"note\",\"PinIndex\":1}]");
             Source.Migrate();
@@ -84,11 +84,13 @@ public class SmallStoreTests : IClassFixture<SmallStoreTests.Migrated>
         Assert.Equal(1, (int)timesheets[0]["DateRangeType"]);
         Assert.Equal("3", (string)timesheets[0]["StartDate"]);
         Assert.Equal(15, (int)timesheets[0]["RoundingValue"]);
-        Assert.Equal("1;3;5", (string)timesheets[0]["RoundingDays"]);
+        Assert.Equal(1, (int)timesheets[0]["RoundingType"]);
         // Each branch: 13165-type by id, 12550-type by name, others by key, server path; unknown ones dropped.
         Assert.Equal("#125701;#16112Docs;#12572" + TimelineKey(3) + ";#12572" + TimelineKey(7) + "#12568Remote", (string)timesheets[0]["Tags"]);
         Assert.Equal(-1, (int)timesheets[1]["DateRangeType"]);
         Assert.Null((string)timesheets[1]["StartDate"]);
+        // Rounding turned off is stored as -1, whatever option the source kept.
+        Assert.Equal(-1, (int)timesheets[1]["RoundingType"]);
     }
 
     [Fact]
@@ -118,10 +120,10 @@ public class SmallStoreTests : IClassFixture<SmallStoreTests.Migrated>
     {
         var settings = source.Documents("QuickBooksSettings").Single();
 
-        Assert.Equal("job", (string)settings["CustomerField"]);
+        Assert.Equal("job", (string)settings["ProjectField"]);
+        Assert.Equal("item", (string)settings["ServiceItemField"]);
         Assert.Equal("pay", (string)settings["PayrollItemField"]);
         Assert.True((bool)settings["ProjectLevel"]);
-        Assert.Equal(2, (int)settings["ExportMode"]);
     }
 
     [Fact]

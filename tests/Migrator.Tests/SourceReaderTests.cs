@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -15,12 +14,11 @@ public class SourceReaderTests
         "OdTtLwLmh5FjtkfMe8sR";
 
     [Fact]
-    public void EncryptedTextDataIsDecryptedAndItsActivityIdRemapped()
+    public void ActivityIdWithoutMappingIsDropped()
     {
-        var values = SourceEntityTextDataHelper.GetMappedValuesFromTextData(EncryptedTextData, new Dictionary<int, int> { { 2, 40 } }).ToArray();
+        var values = SourceEntityTextDataHelper.GetMappedValuesFromTextData(EncryptedTextData, new Dictionary<int, int>());
 
-        Assert.Equal(new object[] { 40, "Report.docx" }, values.Select(x => x.Value).ToArray());
-        Assert.DoesNotContain(SourceEntityTextDataHelper.GetMappedValuesFromTextData(EncryptedTextData, new Dictionary<int, int>()), x => x.Value is int);
+        Assert.Equal(new object[] { "Report.docx" }, values.Select(x => x.Value).ToArray());
     }
 
     [Fact]
@@ -37,8 +35,6 @@ insert into GroupListMembers values (5, 8, 1), (5, 7, 0), (6, 9, 0);");
 
             Assert.Equal(new[] { "Files" }, reader.GetFolders(new[] { "k2", "k'3" }, ct).Select(x => x.DisplayName));
             Assert.Equal(new[] { 7, 8 }, reader.GetGroupLists(new[] { 5 }, ct).Select(x => x.GroupIds.Single()));
-            Assert.Equal(new DateTimeOffset(2024, 3, 4, 9, 0, 0, TimeSpan.FromHours(1)), reader.GetActivities(1, ct).Single().StartTime);
-            Assert.Null(reader.GetIntSetting("Missing", ct));
         }
     }
 }

@@ -14,11 +14,11 @@ public class TagSourceTests : IDisposable
 
     public TagSourceTests()
     {
-        // Server 2 is the one tags come from, so it is the primary server.
-        source.Exec("insert into servers (data) values ('{\"ServerId\":1,\"Url\":\"http://one\"}'), ('{\"ServerId\":2,\"Url\":\"http://two\",\"SyncTagsFromServer\":true}')");
-        Instance(1, "CalendarEventTagSource", "Kept server tags", "{\"ServerId\":2}");
+        // The source is of product type 2: server tags recorded for it are kept, those for 1 dropped.
+        source.Exec("insert into StateVariables ([Key], Data) values ('SettingsSerialized', '{\"ProductType\":2}')");
+        Instance(1, "CalendarEventTagSource", "Kept server tags", "{\"ServerId\":2,\"ProductType\":2}");
         Instance(2, "BrowserUrlTagSource", "FreshBooks", "{\"EnableRounding\":true,\"RoundingPrecisionInMinutes\":15,\"GroupByOption\":1,\"ProjectModelItems\":[{\"ProjectId\":\"7\",\"Name\":\"P\"}]}");
-        Instance(3, "CalendarEventTagSource", "Other server tags", "{\"ServerId\":1}");
+        Instance(3, "CalendarEventTagSource", "Other product's server tags", "{\"ServerId\":1,\"ProductType\":1}");
         Instance(4, "Plain", "Plain", "{\"Value\":\"x\"}");
         Sync("FreshBooksDailyTimeEntryPerProject1", "{\"Date\":\"03/04/2024\",\"ProjectId\":\"7\",\"PluginOwnedTimeEntryIds\":[\"e1\"]}");
         Sync("FreshBooksDailyTimeEntryPerProject2", "{\"Date\":\"03/05/2024\",\"ProjectId\":\"7\",\"PluginOwnedTimeEntryIds\":[\"e2\",\"e3\"]}");
@@ -47,7 +47,7 @@ public class TagSourceTests : IDisposable
         var instances = source.Query("select [Key], Value from Documents where Type = 'TagSourceInstanceDocument' order by Id").ToDictionary(x => (string)JObject.Parse((string)x[1])["Name"], x => (string)x[0]);
         var settings = source.Documents("TagSourceInstanceDocument").ToDictionary(x => (string)x["Name"], x => x["Settings"]);
         var lists = source.Query("select [Key], Value from Documents where Type = 'TagCombinationListDto' order by Id");
-        // The server-tag source of the non-primary server is dropped by its handler.
+        // The server-tag source of the other product type is dropped by its handler.
         Assert.Equal(new[] { "Kept server tags", "FreshBooks", "Plain" }, instances.Keys);
         Assert.Equal(new[] { "start" }, source.Documents("TagSourceInstanceDocument")[0]["StartingTags"].Select(x => (string)x));
         Assert.Equal("", (string)settings["Kept server tags"]["ServerId"]);
@@ -64,10 +64,10 @@ public class TagSourceTests : IDisposable
     }
 
     [Fact]
-    public void ServerTagSourcesAreAllDroppedWithoutAPrimaryServer()
+    public void ServerTagSourcesAreKeptOnlyForTheMigrationsProductType()
     {
-        var documents = TagSourceHelper.CreateTagSourceInstanceDocuments(source.Reader, new MigrationInfo(), ct);
+        var documents = TagSourceHelper.CreateTagSourceInstanceDocuments(source.Reader, new MigrationInfo { ProductType = 1 }, ct);
 
-        Assert.Equal(new[] { 2, 4 }, documents.Select(x => x.Item1).OrderBy(x => x));
+        Assert.Equal(new[] { 2, 3, 4 }, documents.Select(x => x.Item1).OrderBy(x => x));
     }
 }

@@ -51,6 +51,7 @@ public class TimelineTests : IDisposable
         Timeline(10, "Calls", "exchangeconversationhistorycalls", textData: "{\"ConnectionSource\":\"c\",\"DisplayName\":\"d\"}");
         Timeline(11, "Calendar", "exchangecalendar", textData: "{\"PersonalFolderName\":\"p\",\"ConnectionSource\":\"c\",\"DisplayName\":\"d\",\"Owner\":\"o\"}");
         Timeline(12, "Tags", "autotag", textData: "{\"TextData\":\"t\",\"TagsJson\":\"[]\",\"ApplyToUnknownDays\":2}");
+        Timeline(13, "Calendar", "googlecalendar", textData: "{\"CalendarId\":\"cal-1\"}");
 
         source.Migrate();
 
@@ -60,6 +61,7 @@ public class TimelineTests : IDisposable
         Assert.Equal(("Applications", "T1", 1, 60), ((string)application["SchemaName"], (string)application["DisplayName"], (int)application["DisplayOrder"], (int)application["UpdateInterval"]));
         Assert.Equal("Work", (string)views.Single(x => (int)x["TimelineId"] == 4)["Properties"][Ids.Properties.OutlookCalendarCalendarName]);
         Assert.Equal("cal-1", (string)views.Single(x => (int)x["TimelineId"] == 6)["TimelineKey"]);
+        Assert.Contains(source.Documents("ChangeLogDto"), x => (string)x["Key"] == "cal-1");
         Assert.Equal(Ids.Timeline.SkypeCalls, (string)views.Single(x => (int)x["TimelineId"] == 7)["SchemaName"]);
         JObject server = views.Single(x => (int)x["TimelineId"] == 8);
         Assert.Equal(("parent", "Other:parent"), ((string)server["TimelineKey"], (string)server["SourceAddress"]));

@@ -17,20 +17,11 @@ namespace Shared.Storage.Timelines
     }
 
     /// <summary>
-    /// What a timeline's change-log migration wrote: the last document number, the last sequence
-    /// and value number, and how many changes were inserted.
+    /// Type of the first result of the decompiled per-timeline change-log migration; nothing
+    /// reads it, so it carries no members.
     /// </summary>
     public class ChangeLog
     {
-        public string Key { get; set; }
-
-        public int LastDocumentNo { get; set; }
-
-        public int LastSequence { get; set; }
-
-        public int LastValueNo { get; set; }
-
-        public int InsertedCount { get; set; }
     }
 
     /// <summary>

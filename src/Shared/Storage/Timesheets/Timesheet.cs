@@ -18,19 +18,14 @@ namespace Shared.Storage.Timesheets
 
         public string EndDate { get; set; }
 
-        public int State { get; set; }
-
+        /// <summary>
+        /// -1 when the source timesheet has rounding turned off.
+        /// </summary>
         public int RoundingType { get; set; }
 
         public int RoundingValue { get; set; }
 
-        public string RoundingDays { get; set; }
-
         public string Tags { get; set; }
-
-        public bool Over24h { get; set; }
-
-        public bool IsTagsVisible { get; set; }
 
         public bool IsDeleted { get; set; }
     }

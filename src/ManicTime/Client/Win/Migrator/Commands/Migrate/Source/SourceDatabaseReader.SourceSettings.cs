@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Oblatix.ManicTime.Shared.Database;
 
@@ -10,7 +11,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
     {
         /// <summary>
         /// Every value of the serialized settings (StateVariables) by its name: plain values as
-        /// .NET values, objects and arrays as JSON tokens. Empty when the source has none.
+        /// .NET values (dates kept as written), objects and arrays as JSON tokens. Empty when the
+        /// source has none.
         /// </summary>
         public KeyValuePair<string, object>[] GetSettings(CancellationToken cancellationToken)
         {
@@ -22,7 +24,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 if (rawData == null)
                     return new KeyValuePair<string, object>[0];
 
-                return JObject.Parse(rawData).Properties()
+                return JsonConvert.DeserializeObject<JObject>(rawData, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None }).Properties()
                     .Select(x => new KeyValuePair<string, object>(x.Name, x.Value is JValue value ? value.Value : x.Value))
                     .ToArray();
             }

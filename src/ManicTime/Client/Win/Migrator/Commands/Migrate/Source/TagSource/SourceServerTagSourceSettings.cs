@@ -6,5 +6,10 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource
     public class SourceServerTagSourceSettings
     {
         public int ServerId { get; set; }
+
+        /// <summary>
+        /// The product type the source was recorded for (see MigrationInfo.ProductType).
+        /// </summary>
+        public int ProductType { get; set; }
     }
 }

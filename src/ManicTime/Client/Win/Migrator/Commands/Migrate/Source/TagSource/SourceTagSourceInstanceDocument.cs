@@ -20,5 +20,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource
         public string SerializedSettings { get; set; }
 
         public int DocumentId { get; set; }
+
+        /// <summary>
+        /// SerializedSettings parsed once when the migration takes the document up (typed for the
+        /// kinds a handler rebuilds); a handler replaces it with the target's settings.
+        /// </summary>
+        public object Settings { get; set; }
     }
 }

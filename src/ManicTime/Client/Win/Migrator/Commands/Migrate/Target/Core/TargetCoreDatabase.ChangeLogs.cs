@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
@@ -11,11 +12,6 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
 {
     public partial class TargetCoreDatabase
     {
-        /// <summary>
-        /// Suffix of the sequence that holds a change log's last document number.
-        /// </summary>
-        public const string DocumentSequenceSuffix = "/Documents";
-
         /// <summary>
         /// A target timeline is its change log: the key's tables and change-log document.
         /// </summary>
@@ -41,18 +37,22 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
         }
 
         /// <summary>
-        /// The change log's sequence takes the id of its last change, and its document sequence the
-        /// number of its last document.
+        /// The change log's sequence takes the id of its last change; its last document number is
+        /// kept in its ChangeLogDto, so documentNo is not stored here.
         /// </summary>
-        public async Task SaveLastSourceChangeLogIdAsync(IDatabaseTransaction transaction, string tableName, int lastSourceChangeLogId, int documentNo, CancellationToken cancellationToken)
+        public Task SaveLastSourceChangeLogIdAsync(IDatabaseTransaction transaction, string tableName, int lastSourceChangeLogId, int documentNo, CancellationToken cancellationToken)
         {
-            await SetSequenceAsync(transaction, tableName, lastSourceChangeLogId, cancellationToken).ConfigureAwait(false);
-            await SetSequenceAsync(transaction, tableName + DocumentSequenceSuffix, documentNo, cancellationToken).ConfigureAwait(false);
+            return SetSequenceAsync(transaction, tableName, lastSourceChangeLogId, cancellationToken);
         }
 
+        /// <summary>
+        /// A key already taken by a view timeline (two timelines of one calendar) is refused:
+        /// the later timeline is not migrated, as the server helper does for its parent key.
+        /// </summary>
         private static bool UpdateViewTimeline(SourceTimeline sourceTimeline, string timelineKey, MigrationInfo migrationInfo, out string viewTimelineKey, out string sourceAddress, out string schemaName, out Dictionary<string, object> properties)
         {
-            return TimelinePluginsHelper.MigrateTargetValues(sourceTimeline, timelineKey, migrationInfo, out viewTimelineKey, out sourceAddress, out schemaName, out properties);
+            return TimelinePluginsHelper.MigrateTargetValues(sourceTimeline, timelineKey, migrationInfo, out viewTimelineKey, out sourceAddress, out schemaName, out properties)
+                && !migrationInfo.TargetState.ViewTimelines.Select(x => x.TimelineKey).Contains(viewTimelineKey);
         }
     }
 }

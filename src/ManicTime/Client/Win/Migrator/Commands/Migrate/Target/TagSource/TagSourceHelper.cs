@@ -16,7 +16,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 		{
 			// The filter is lazy, so the handlers run only when ToArray below enumerates the
 			// sequence.
-			IEnumerable<SourceTagSourceInstanceDocument> sourceTagSourceInstanceDocuments = sourceDatabaseReader.GetTagSourceInstanceDocuments(cancellationToken).WhereNotDeleted(sourceDatabaseReader, migrationInfo, cancellationToken);
+			IEnumerable<SourceTagSourceInstanceDocument> sourceTagSourceInstanceDocuments = sourceDatabaseReader.GetTagSourceInstanceDocuments(cancellationToken).Select(WithSettings).WhereNotDeleted(sourceDatabaseReader, migrationInfo, cancellationToken);
 			// Each result pairs the source Id with the new document so callers can build the
 			// old-to-new id map used for the cache documents.
 			return sourceTagSourceInstanceDocuments.Select((SourceTagSourceInstanceDocument s) => new System.Tuple<int, TagSourceInstanceDocument>(s.DocumentId, TagSourceHelper.CreateTagSourceInstanceDocument(s))).ToArray();
@@ -84,14 +84,24 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 			tagSourceInstanceDocument.StartingTags = s.StartingTags;
 			tagSourceInstanceDocument.IsApprovedTagSource = s.IsApprovedTagSource;
 			TagSourceInstanceDocument tagSourceInstanceDocument2 = tagSourceInstanceDocument;
+			tagSourceInstanceDocument2.Settings = (ExpandoObject)s.Settings;
+			return tagSourceInstanceDocument;
+		}
+
+		/// <summary>
+		/// Parses the settings once: into the type the kind's handler casts them to, else untyped.
+		/// </summary>
+		private static SourceTagSourceInstanceDocument WithSettings(SourceTagSourceInstanceDocument s)
+		{
 			string text = s.SerializedSettings;
 			// A null SerializedSettings is replaced with an empty string before it is deserialized.
 			if ((text == null ? 0 : 1) == 0)
 			{
 				text = string.Empty;
 			}
-			tagSourceInstanceDocument2.Settings = JsonConvert.DeserializeObject<ExpandoObject>(text, JsonSettingsProvider.GetSettings());
-			return tagSourceInstanceDocument;
+			System.Type type = s.ServiceProviderId == "CalendarEventTagSource" ? typeof(SourceServerTagSourceSettings) : s.ServiceProviderId == "BrowserUrlTagSource" ? typeof(SourceFreshBooksTagSourceSettings) : typeof(ExpandoObject);
+			s.Settings = JsonConvert.DeserializeObject(text, type, JsonSettingsProvider.GetSettings());
+			return s;
 		}
 
 		private static TagCombinationListDto CreateTagSourceInstanceCacheDocument(SourceTagSourceInstanceCacheDocument sourceEntity, int targetId)

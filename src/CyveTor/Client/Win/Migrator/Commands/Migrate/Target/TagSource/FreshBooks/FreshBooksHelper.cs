@@ -1,7 +1,6 @@
 using System.Dynamic;
 using System.Linq;
 using System.Threading;
-using Newtonsoft.Json;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBooks;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
@@ -21,7 +20,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshB
         {
             // The cast throws if the settings are not FreshBooks settings, so only FreshBooks
             // instances may be passed in.
-            var freshBooksTagSourceSettings = JsonConvert.DeserializeObject<SourceFreshBooksTagSourceSettings>(document.SerializedSettings);
+            var freshBooksTagSourceSettings = (SourceFreshBooksTagSourceSettings) document.Settings;
 
             // Every stored projection is read, not only those linked to this instance, and all of
             // them end up under this instance's settings.
@@ -53,7 +52,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshB
 
             // The document is changed in place and also returned, so the caller's reference
             // already holds the new settings.
-            document.SerializedSettings = JsonConvert.SerializeObject(settings);
+            document.Settings = settings.ToDynamic();
 
             return document;
         }

@@ -1,5 +1,4 @@
 using System.Dynamic;
-using Newtonsoft.Json;
 using ManicTime.Client.Win.Migrator.Commands.Migrate.Source.TagSource;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.ServerTags
@@ -7,16 +6,16 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.Server
     public static class ServerTagsHelper
     {
         /// <summary>
-        /// Returns null when the source belongs to a server other than the primary one, so the
-        /// caller can drop that instance.
+        /// Returns null when the source was recorded for a different product type, so the caller
+        /// can drop that instance.
         /// </summary>
         public static SourceTagSourceInstanceDocument MigrateDocument(
             SourceTagSourceInstanceDocument document,
             MigrationInfo migrationInfo)
         {
-            var serverTagSourceSettings = JsonConvert.DeserializeObject<SourceServerTagSourceSettings>(document.SerializedSettings);
+            var serverTagSourceSettings = (SourceServerTagSourceSettings) document.Settings;
 
-            if (migrationInfo.PrimarySourceServerId != serverTagSourceSettings.ServerId)
+            if (migrationInfo.ProductType != serverTagSourceSettings.ProductType)
             {
                 return null;
             }
@@ -24,7 +23,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.Server
             // Settings are rebuilt from scratch with an empty string, so no server-specific value
             // from the old settings is carried over.
             var newServerTagSourceSettings = new ServerTagSourceSettings(string.Empty);
-            document.SerializedSettings = JsonConvert.SerializeObject(newServerTagSourceSettings);
+            document.Settings = newServerTagSourceSettings.ToDynamic();
 
             return document;
         }
