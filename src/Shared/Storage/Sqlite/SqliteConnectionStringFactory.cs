@@ -5,16 +5,11 @@ namespace Shared.Storage.Sqlite
     public class SqliteConnectionStringFactory : ISqliteConnectionStringFactory
     {
         /// <summary>
-        /// An empty password adds none, as the system SQLite library has no encryption.
+        /// The password is not used: the system SQLite library has no encryption.
         /// </summary>
         public string Create(string path, string password, bool createIfMissing)
         {
-            var builder = new SqliteConnectionStringBuilder { DataSource = path, FailIfMissing = !createIfMissing };
-            if (!string.IsNullOrEmpty(password))
-            {
-                builder.Password = password;
-            }
-            return builder.ConnectionString;
+            return new SqliteConnectionStringBuilder { DataSource = path, FailIfMissing = !createIfMissing }.ConnectionString;
         }
     }
 }

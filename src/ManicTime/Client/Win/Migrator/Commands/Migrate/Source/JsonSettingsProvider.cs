@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Oblatix.ManicTime.Shared.Database;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 {
@@ -10,11 +11,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
     {
         public static JsonSerializerSettings GetSettings()
         {
-            return new JsonSerializerSettings
-            {
-                MissingMemberHandling = MissingMemberHandling.Ignore,
-                NullValueHandling = NullValueHandling.Ignore
-            };
+            return Converter.Settings;
         }
     }
 }
