@@ -52,7 +52,7 @@ internal partial class MigrationStartupService : IStartupService
             // timelines first so later timelines' text data can name them.
             var activityRemapping = new Dictionary<int, int>();
             Dictionary<SourceTimeline, int> activityCounts = sourceTimelines.ToDictionary(x => x, x => sourceReader.CountActivities(x.TimelineId, cancellationToken));
-            Action<long> progress = progressReport.GetReporter(Math.Max(1, activityCounts.Values.Sum()), 50);
+            Action<long> progress = progressReport.GetReporter(Math.Max(1, activityCounts.Values.Sum()), 100);
             long done = 0;
 
             using (IDatabaseTransaction migrationTransaction = await targetDatabase.BeginTransactionAsync(cancellationToken).ConfigureAwait(false))
