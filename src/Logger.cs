@@ -1,5 +1,4 @@
 using System;
-using Serilog;
 
 /// <summary>
 /// The program's log: every entry goes to Serilog's Log.Logger.

@@ -36,8 +36,6 @@ namespace Shared.Storage.DocumentDb
         /// </summary>
         public abstract Task<T> UpdateAsync<T>(IDatabaseTransaction transaction, T document, CancellationToken cancellationToken);
 
-        public abstract Task<T[]> GetAsync<T>(IDatabaseTransaction transaction, DocumentQuery query, CancellationToken cancellationToken);
-
         public Task<T> CreateAsync<T>(T document, CancellationToken cancellationToken)
         {
             return InTransactionAsync(transaction => CreateAsync(transaction, document, cancellationToken), cancellationToken);

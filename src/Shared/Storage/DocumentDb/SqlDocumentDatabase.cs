@@ -87,7 +87,7 @@ namespace Shared.Storage.DocumentDb
             return configuration.Result(document, CreateMetadata(id, key, Convert.ToInt64(rows[0].Values[1]), now.Ticks));
         }
 
-        public override async Task<T[]> GetAsync<T>(IDatabaseTransaction transaction, DocumentQuery query, CancellationToken cancellationToken)
+        public async Task<T[]> GetAsync<T>(IDatabaseTransaction transaction, DocumentQuery query, CancellationToken cancellationToken)
         {
             var configuration = GetConfiguration<T>();
             var parameters = new List<DbQueryParameter> { DbQueryParameter.Create("Type", typeof(T).Name) };

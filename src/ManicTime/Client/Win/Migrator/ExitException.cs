@@ -7,9 +7,5 @@ namespace ManicTime.Client.Win.Migrator
     /// </summary>
     public class ExitException : Exception
     {
-        public ExitException(string message)
-            : base(message)
-        {
-        }
     }
 }

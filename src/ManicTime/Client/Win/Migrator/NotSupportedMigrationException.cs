@@ -7,9 +7,5 @@ namespace ManicTime.Client.Win.Migrator
     /// </summary>
     public class NotSupportedMigrationException : Exception
     {
-        public NotSupportedMigrationException(string message)
-            : base(message)
-        {
-        }
     }
 }

@@ -18,8 +18,6 @@ namespace Oblatix.ManicTime.Shared.Database
                 values[record.GetName(i)] = record.IsDBNull(i) ? null : record.GetValue(i);
         }
 
-        public object this[string column] => values[column];
-
         public T Get<T>(string column)
         {
             return ConvertValue<T>(values[column]);

@@ -8,9 +8,7 @@ namespace Shared.Storage.Timelines.ChangeLogs
 {
     public enum ActionType
     {
-        Insert,
-        Update,
-        Delete
+        Insert
     }
 
     /// <summary>
