@@ -16,14 +16,12 @@ internal partial class MigrationStartupService : IStartupService
         using (DisposableFactory.Create(nameof(MigrateTagShortcutsAndPinnedTags), null))
         {
             TagShortcut[] tagShortcuts = TagShortcutMigrator.ReadTagShortcuts(sourceReader, cancellation);
-            documentDatabase.Configure(DocumentConfiguration.Create<TagShortcut>());
             foreach (TagShortcut tagShortcut in tagShortcuts)
                 await documentDatabase.CreateAsync(tagShortcut, cancellation).ConfigureAwait(false);
 
             PinnedTag[] pinnedTags = PinnedTagMapper.GetPinnedTags(sourceReader, cancellation);
             if (pinnedTags == null)
                 return;
-            documentDatabase.Configure(DocumentConfiguration.Create<PinnedTag>());
             foreach (PinnedTag pinnedTag in pinnedTags)
                 await documentDatabase.CreateAsync(pinnedTag, cancellation).ConfigureAwait(false);
         }

@@ -15,7 +15,6 @@ namespace Shared.Storage.AppSettings
         public SettingsDatabase(DocumentDatabase documentDatabase)
         {
             this.documentDatabase = documentDatabase;
-            documentDatabase.Configure(DocumentConfiguration.Create<DynamicSettings>());
         }
 
         public async Task Save(DynamicSettings settings, CancellationToken cancellationToken)

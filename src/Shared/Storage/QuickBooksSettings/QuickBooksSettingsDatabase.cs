@@ -14,7 +14,6 @@ namespace Shared.Storage.QuickBooksSettings
         public QuickBooksSettingsDatabase(DocumentDatabase documentDatabase)
         {
             this.documentDatabase = documentDatabase;
-            documentDatabase.Configure(DocumentConfiguration.Create<QuickBooksSettings>());
         }
 
         public async Task SaveAsync(QuickBooksSettings quickBooksSettings, CancellationToken cancellationToken)

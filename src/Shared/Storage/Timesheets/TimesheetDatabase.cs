@@ -14,7 +14,6 @@ namespace Shared.Storage.Timesheets
         public TimesheetDatabase(DocumentDatabase documentDatabase)
         {
             this.documentDatabase = documentDatabase;
-            documentDatabase.Configure(DocumentConfiguration.Create<Timesheet>());
         }
 
         public async Task SaveAsync(Timesheet timesheet, CancellationToken cancellationToken)

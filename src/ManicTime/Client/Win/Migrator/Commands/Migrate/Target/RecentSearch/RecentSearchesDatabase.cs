@@ -14,7 +14,6 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.RecentSearch
         public RecentSearchesDatabase(DocumentDatabase documentDatabase)
         {
             this.documentDatabase = documentDatabase;
-            documentDatabase.Configure(DocumentConfiguration.Create<RecentSearches>());
         }
 
         public async Task SaveAsync(RecentSearches recentSearches, CancellationToken cancellationToken)
