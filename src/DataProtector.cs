@@ -36,5 +36,9 @@ internal class DataProtector : MigrationLogic
         {
             return null;
         }
+        catch (FormatException)
+        {
+            return null;
+        }
     }
 }

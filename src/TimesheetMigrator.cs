@@ -90,11 +90,10 @@ internal static class TimesheetMigrator
         string timelineName = items[1];
         newPath = timelineName;
 
-        // A name that already matches a known timeline is dropped rather than kept in bare form,
-        // since newPath is returned with false.
+        // A name that already matches a known timeline is kept in bare form.
         if (migrationInfo.Timelines.Values.Any(x => x.DisplayName == timelineName))
         {
-            return false;
+            return true;
         }
 
         newPath = StringResourceLoader.LookupString(12572) + systemTimelineId + StringResourceLoader.LookupString(12568) + newPath;

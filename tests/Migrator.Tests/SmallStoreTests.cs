@@ -25,7 +25,7 @@ public class SmallStoreTests : IClassFixture<SmallStoreTests.Migrated>
             Source.Exec("insert into TopStatistics (TopStatisticsId, TopCount, TopType, FolderId) values (20, 5, '2', 1)");
             Source.Exec("insert into TimeSheetAppearances (Data) values (@p0), (@p1)",
                 "{\"Name\":\"Week\",\"DateRangeViewSave\":{\"DateRangeType\":1,\"From\":3,\"To\":9},\"RoundViewSave\":{\"EnableRounding\":true,\"RoundingPrecision\":15,\"RoundingOption\":1},"
-                + "\"TimelineSelectViewSave\":{\"SelectedTimelines\":[\"1\",\"2\",\"3\",\"7/Remote\",\"8/Gone\",\"99\"]}}",
+                + "\"TimelineSelectViewSave\":{\"SelectedTimelines\":[\"1\",\"2\",\"3\",\"7/Remote\",\"7/Apps\",\"8/Gone\",\"99\"]}}",
                 "{\"Name\":\"All\",\"RoundViewSave\":{\"RoundingOption\":2},\"TimelineSelectViewSave\":{\"SelectedTimelines\":[]}}");
             State("LastActiveTagController", "{\"Name\":\"Active\"}");
             State("LastStopwatchTag", "{\"Tags\":[\"a\"],\"Notes\":\"n\"}");
@@ -85,8 +85,9 @@ public class SmallStoreTests : IClassFixture<SmallStoreTests.Migrated>
         Assert.Equal("3", (string)timesheets[0]["StartDate"]);
         Assert.Equal(15, (int)timesheets[0]["RoundingValue"]);
         Assert.Equal(1, (int)timesheets[0]["RoundingType"]);
-        // Each branch: 13165-type by id, 12550-type by name, others by key, server path; unknown ones dropped.
-        Assert.Equal("#125701;#16112Docs;#12572" + TimelineKey(3) + ";#12572" + TimelineKey(7) + "#12568Remote", (string)timesheets[0]["Tags"]);
+        // Each branch: 13165-type by id, 12550-type by name, others by key, server path, a path naming a
+        // known timeline in bare form; unknown ones dropped.
+        Assert.Equal("#125701;#16112Docs;#12572" + TimelineKey(3) + ";#12572" + TimelineKey(7) + "#12568Remote;Apps", (string)timesheets[0]["Tags"]);
         Assert.Equal(-1, (int)timesheets[1]["DateRangeType"]);
         Assert.Null((string)timesheets[1]["StartDate"]);
         // Rounding turned off is stored as -1, whatever option the source kept.

@@ -28,13 +28,15 @@ public class SourceReaderTests
         {
             source.Exec(@"
 insert into Folders values (1, 1, 'Web', 0, null), (2, 1, 'Files', 0, null);
-insert into Activities values (1, 1, 'a', null, null, '2024-03-04T09:00:00+01:00', '2024-03-04T10:00:00+01:00', null, 2, 'k2');
+insert into Activities values (1, 1, 'a', null, null, '2024-03-04T09:00:00+01:00', '2024-03-04T10:00:00+01:00', null, 2, 'k2'),
+    (2, 1, 'b', 3, null, '2024-03-04T11:00:00+01:00', '2024-03-04T12:00:00+01:00', null, null, null);
 insert into GroupListMembers values (5, 8, 1), (5, 7, 0), (6, 9, 0);");
             var reader = source.Reader;
             var ct = CancellationToken.None;
 
             Assert.Equal(new[] { "Files" }, reader.GetFolders(new[] { "k2", "k'3" }, ct).Select(x => x.DisplayName));
             Assert.Equal(new[] { 7, 8 }, reader.GetGroupLists(new[] { 5 }, ct).Select(x => x.GroupIds.Single()));
+            Assert.Equal(new[] { (2, 3, 11) }, reader.GetActivities(ct, 3).Select(x => (x.ActivityId, x.GroupId.Value, x.StartTime.Hour)));
         }
     }
 }

@@ -58,6 +58,20 @@ public class StartTests
         }
     }
 
+    [Fact]
+    public void SourceHeldOpenForReadingIsStillCopied()
+    {
+        using (var source = new TestSource())
+        {
+            using (new FileStream(source.SourcePath, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                MigrationResult.Completed = false;
+                Assert.Equal(0, TestSource.RunInProcess(source.Arguments, CancellationToken.None));
+            }
+            Assert.True(File.Exists(source.TargetPath));
+        }
+    }
+
     /// <summary>
     /// Cancels as Ctrl+C does, through Program's token, once the copy of the source begins.
     /// </summary>

@@ -137,9 +137,8 @@ class Program
     }
     private static Assembly LoadMigratorAssembly()
     {
-        // Relative path, so it is resolved against the current working directory, not the
-        // executable's folder.
-        var assembliesDir = Path.Combine("Migrator", "MigratorAssemblies");
+        // Resolved against the executable's folder, not the current working directory.
+        var assembliesDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Migrator", "MigratorAssemblies");
         var resourceFilename = "System.Web.Http.Owin";
 
         var migratorAssemblyPath = new FileInfo(Path.Combine(assembliesDir, string.Format("{0}.dll", resourceFilename)));

@@ -21,7 +21,7 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure
             // Cancellation is checked before each open so a cancelled request never creates or
             // truncates the destination file.
             cancellationToken.ThrowIfCancellationRequested();
-            using (var source = new FileStream(sourceFileName, FileMode.Open))
+            using (var source = new FileStream(sourceFileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 cancellationToken.ThrowIfCancellationRequested();
                 using (var destination = new FileStream(destinationFileName, overwrite ? FileMode.Create : FileMode.CreateNew))

@@ -21,7 +21,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             using (var connection = OpenConnection(cancellationToken))
             {
                 // Only shortcuts with no folder are returned, in row_version order.
-                var sql = "SELECT data FROM tag_shortcuts WHERE folder_id IS NULL AND row_version IN (SELECT row_version FROM tag_shortcuts LEFT JOIN folders ON tag_shortcuts.folder_id=folders.id AND tag_shortcuts.folder_row_version=folders.row_version UNION SELECT datatype_serializer_id FROM tag_shortcuts LEFT JOIN folders ON tag_shortcuts.folder_id=folders.id AND tag_shortcuts.folder_row_version=folders.row_version) ORDER BY row_version;";
+                var sql = "SELECT data FROM tag_shortcuts WHERE folder_id IS NULL AND row_version IN (SELECT tag_shortcuts.row_version FROM tag_shortcuts LEFT JOIN folders ON tag_shortcuts.folder_id=folders.id AND tag_shortcuts.folder_row_version=folders.row_version UNION SELECT tag_shortcuts.row_version FROM tag_shortcuts LEFT JOIN folders ON tag_shortcuts.folder_id=folders.id AND tag_shortcuts.folder_row_version=folders.row_version) ORDER BY row_version;";
                 foreach (var row in connection.ExecuteEnumerable(sql))
                 {
                     // A NULL column fails this cast. JSON text "null" yields a null element rather

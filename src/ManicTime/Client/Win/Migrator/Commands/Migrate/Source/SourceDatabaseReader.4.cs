@@ -20,7 +20,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source {
         // Each owner id is wrapped in single quotes, with any embedded quote doubled, so a value
         // like O'Neil becomes 'O''Neil' and stays one literal.
         var sql = string.Format(
-          "select Id, FolderNameId, ParentFolderId from Folders where OwnerId in ({0})",
+          "select Id, FolderNameId, ParentFolderId, OwnerId from Folders where OwnerId in ({0})",
           string.Join(",", ownerIds.Select(x => $"'{x?.Replace("'", "''")}'")));
 
         // The query runs only once the caller starts enumerating. The connection stays open until

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlServerCe;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -33,7 +34,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source {
                     "UtcOffset, " + // 3
                     "GroupType, " + // 4
                     "GroupOrder " + // 5
-                    "FROM [Groups] WHERE GroupId in (" + string.Join(",", parameters.Select(x => x.Key)) + ")",
+                    "FROM [Groups] WHERE GroupName in (" + string.Join(",", parameters.Select(x => x.Key)) + ")",
                     parameters)) {
                     // The token is checked once per row, so a cancelled read stops between rows
                     // rather than mid-row.
@@ -91,14 +92,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source {
                 try {
                     foreach (var row in source.Query(
                         $"SELECT " +
-                        "StartTime, " + // 0
-                        "EndTime, " + // 1
+                        "Id, " + // 0
+                        "DisplayName, " + // 1
                         "GroupId, " + // 2
-                        "ActivityTagId, " + // 3
-                        "OrderX, " + // 4
-                        "OrderY, " + // 5
-                        "Tag, " + // 6
-                        "Creator " + // 7
+                        "GroupListId, " + // 3
+                        "StartTime, " + // 4
+                        "EndTime, " + // 5
+                        "TextData " + // 6
                         $"FROM [Activities] WHERE GroupId = {filterId}")) {
                         // Disposing the timer on the first row means it measures only the time
                         // until the query returns its first result, not the time the caller spends
@@ -110,11 +110,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source {
                         yield return new SourceActivity(
                             Convert.ToInt32(row[0]),
                             Convert.ToString(row[1], (IFormatProvider)null),
-                            Convert.ToBoolean(row[2]),
-                            Convert.ToBoolean(row[3]),
-                            ToDateTimeOffset(Convert.ToDateTime(row[4]), Convert.ToDateTime(row[5])),
-                            ToDateTimeOffset(Convert.ToDateTime(row[6]), Convert.ToDateTime(row[7])),
-                            Convert.ToString(row[8], (IFormatProvider)null));
+                            row[2] == null ? (int?)null : Convert.ToInt32(row[2]),
+                            row[3] == null ? (int?)null : Convert.ToInt32(row[3]),
+                            DateTimeOffset.Parse(Convert.ToString(row[4], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture),
+                            DateTimeOffset.Parse(Convert.ToString(row[5], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture),
+                            Convert.ToString(row[6], (IFormatProvider)null));
                     }
                 } finally {
                     // This covers a query that returns no rows or throws before the first row,

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data.SqlServerCe;
@@ -49,8 +50,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                     // above decides what each field receives.
                     yield return new SourceDbGroupStatistics
                     {
-                        GroupName = i[0]?.ToString(),
-                        ItemCount = i[1].To<int?>()
+                        GroupName = i[1]?.ToString(),
+                        ItemId = i[0].To<int?>()
                     };
                 }
             }
@@ -61,7 +62,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         /// down. Like the other readers, it runs lazily and holds its connection open while the
         /// caller enumerates.
         /// </summary>
-        public IEnumerable<SourceDbTopStatistics> GetTopItemStatistics(CancellationToken cancellationToken = default(CancellationToken))
+        public IEnumerable<SourceDbTopStatistics> GetTopItemStatistics(DateTime start, DateTime end, CancellationToken cancellationToken = default(CancellationToken))
         {
             // Runs on the first MoveNext, because the method is an iterator.
             cancellationToken.ThrowIfCancellationRequested();
@@ -72,7 +73,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             {
                 // Only rows with lastduration above zero are summed, so items whose every row has
                 // zero or negative duration do not appear at all. The inner join drops
-                // activeitemgroup rows that have no matching item. The two placeholders bound the
+                // activeitemgroup rows that have no matching item. The two parameters bound the
                 // end time as a half-open range: start inclusive, end exclusive.
                 string sqlTopItems = @"select 
                         aitg.iditem, aitg.title, aitg.aliasfromtitle, 
@@ -80,13 +81,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                         sum(ai.lastduration) as durationSum 
                     from ActiveItemGroup as ai 
                     inner join Item as aitg on ai.idItem = aitg.idItem
-                    where datetime(ai.endfromsinglepart)>=? and datetime(ai.endfromsinglepart)<? and lastduration>0
+                    where datetime(ai.endfromsinglepart)>=@start and datetime(ai.endfromsinglepart)<@end and lastduration>0
                     group by aitg.iditem order by sum(ai.lastduration) DESC
                 ";
 
                 // Each row is mapped as soon as it is read, so the DESC order of the query is the
                 // order the caller receives.
-                foreach (var i in conn.Query(sqlTopItems))
+                foreach (var i in conn.Query(sqlTopItems, new KeyValuePair<string, object>("@start", start), new KeyValuePair<string, object>("@end", end)))
                 {
                     // Cancellation is checked between rows. Rows already yielded stay with the
                     // caller.
@@ -152,7 +153,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                             when groupname='web_domain' then 'Domain'
                             when groupname='web_page' then 'Document'
                             when groupname='web_site' then 'Site'
-                            when groupname='games' then 'Game'
+                            when groupname='game' then 'Game'
                             else groupname 
                         end) as displayvalue
 		                from itemgroup

@@ -23,10 +23,10 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
             using (DisposableFactory.Create("GetStatistics", null))
             using (SqlCeConnection connection = CreateConnection(cancellationToken))
             {
-                const string sql = @"    select      g.Id, g.Title, g.TagId, sg.StartDateTime, sg.EndDateTime
+                const string sql = @"    select      g.Id, g.Title, g.TagId, sg.Id, sg.StartDateTime, sg.Duration, sg.Count, sg.EndDateTime
     from        StatisticsGroups g
     inner join  StatisticsSubGroups sg on g.Id = sg.StatisticId
-    where g.Type = 'Tag' and g.Title='YouTube' and isnull(g.TagId, 0) = 0
+    where g.Type = 'Tag'
     order by TagId";
 
                 foreach (object[] result in connection.Query(sql))

@@ -61,10 +61,10 @@ ClientDocument;";
                 foreach (var row in connection.Query(sql))
                 {
                     var content = JsonConvert.DeserializeObject<SourceServerDocument>(
-                        Convert.ToString(row[0]),
+                        Convert.ToString(row[1]),
                         JsonSerialization.DefaultSettings);
 
-                    content.ChangeVersion = Convert.ToInt32(row[1]);
+                    content.ChangeVersion = Convert.ToInt32(row[0]);
 
                     yield return content;
                 }
@@ -94,11 +94,11 @@ TimelineSharedTo;";
                 {
                     yield return new SourceTimelineShare
                     {
-                        TimelineId = Convert.ToInt32(row[0]),
-                        UserId = Convert.ToInt32(row[1]),
-                        Permission = Convert.ToInt32(row[2]),
-                        UserName = Convert.ToString(row[3]),
-                        DisplayName = Convert.ToString(row[4])
+                        OwnerEmail = Convert.ToString(row[0]),
+                        SharedWithEmail = Convert.ToString(row[1]),
+                        SharedWithTeamUniqueId = Convert.ToString(row[2]),
+                        Start = Convert.ToDateTime(row[3]),
+                        ThumbnailKey = Convert.ToString(row[4])
                     };
                 }
             }

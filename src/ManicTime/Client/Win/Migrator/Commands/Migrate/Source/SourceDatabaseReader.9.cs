@@ -24,12 +24,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 // The query takes no parameters, so an empty set is passed.
                 foreach (var values in connection.Query(query, Array.Empty<KeyValuePair<string, object>>()))
                 {
-                    // The first column is parsed as JSON into the document, and the next two
-                    // columns are copied in as strings.
-                    var document = JsonConvert.DeserializeObject<SourceFreshBooksDailyTimeEntryPerProjectDocument>(
-                        Convert.ToString(values[0], null), JsonSettingsProvider.GetSettings());
-                    document.DocumentId = Convert.ToString(values[1], null);
-                    document.Key = Convert.ToString(values[2], null);
+                    // The three columns are copied into the document: the day, the project and
+                    // whether it is connected.
+                    var document = new SourceFreshBooksDailyTimeEntryPerProjectDocument { Date = Convert.ToString(values[0], null) };
+                    document.ProjectId = Convert.ToString(values[1], null);
+                    document.IsConnected = Convert.ToBoolean(values[2]);
                     yield return document;
                 }
             }

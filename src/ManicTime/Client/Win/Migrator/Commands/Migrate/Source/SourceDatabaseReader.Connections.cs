@@ -38,14 +38,6 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
         }
 
         /// <summary>
-        /// A local time with its UTC twin: the offset is their difference.
-        /// </summary>
-        private static DateTimeOffset ToDateTimeOffset(DateTime localTime, DateTime utcTime)
-        {
-            return new DateTimeOffset(DateTime.SpecifyKind(localTime, DateTimeKind.Unspecified), localTime - utcTime);
-        }
-
-        /// <summary>
         /// An integer setting kept in StateVariables under its key; null when the key is absent.
         /// </summary>
         public int? GetIntSetting(string key, CancellationToken cancellationToken)

@@ -28,8 +28,8 @@ SELECT ACTIVE_TAG_TIMER.ACTIVE_TAG_TIMER_ID, ACTIVE_TAG_TIMER.START_TIME,
 ACTIVE_TAG_TIMER.TAG_ID, ISNULL(NULLIF(TAG.NAME, ''), TAG.PATH), ISNULL(TAG.COLOR, 0)
   FROM ACTIVE_TAG_TIMER
   JOIN TAG ON TAG.TAG_ID = ACTIVE_TAG_TIMER.TAG_ID
-   AND TAG.TAG_ID <> dbo.GetSettingTag(null, 0x8 /*
-idle*/, 0x2 /* fallback to null */ )";
+   AND TAG.TAG_ID <> ISNULL(dbo.GetSettingTag(null, 0x8 /*
+idle*/, 0x2 /* fallback to null */ ), -1)";
 
                     foreach (var row in connection.ExecuteQuery(sql))
                     {
@@ -40,9 +40,9 @@ idle*/, 0x2 /* fallback to null */ )";
                         var group = new SourceDbGroupStatisticsGroup();
 
                         group.GroupId = Convert.ToInt32(row[0]);
-                        group.GroupName = Convert.ToInt32(row[1]);
-                        group.SummaryTag1 = Convert.ToDateTime(row[2]);
-                        group.SummaryTag2 = Convert.ToDateTime(row[3]);
+                        group.GroupName = row[3].ToStringOrNull();
+                        group.SummaryTag1 = Convert.ToDateTime(row[1]);
+                        group.SummaryTag2 = Convert.ToInt32(row[2]);
 
                         yield return group;
                     }
@@ -70,7 +70,7 @@ SELECT TAG_DURATION.DURATION, TAG_DURATION.DURATION_TYPE, TAG_DURATION.DATE,
                  OUTER APPLY(SELECT STUFF((SELECT CHAR(13) + CHAR(10) + ISNULL(NULLIF(TAG.NAME,''), TAG.PATH)
                                              FROM TAG 
                                             WHERE TAG.TAG_ID = LINKER.PARENT_TAG_ID
-                                              AND LINKER.CHILD_TAG_ID = dbo.GetSettingTag(TAG_DURATION.TAG_ID, 0x2 /*merged*/, 0x1 /*fallback to tag id*/ ) 
+                                              AND LINKER.CHILD_TAG_ID = dbo.GetSettingTag(TAG_DURATION.TAG_ID, 0x1 /*merged*/, 0x1 /*fallback to tag id*/ ) 
                                               FOR XML PATH('')), 1, 2, '') AS VALUE
                             ) AS TAG_NAMES) LINKED_TAG
                  ";
@@ -81,13 +81,14 @@ SELECT TAG_DURATION.DURATION, TAG_DURATION.DURATION_TYPE, TAG_DURATION.DATE,
 
                         var data = new SourceDbStatistics();
 
-                        data.TagId = Convert.ToInt32(row[0]);
-                        data.GroupName = row[1].ToStringOrNull();
-                        data.GroupColor = Convert.ToInt32(row[2]);
-                        data.DurationType = Convert.ToByte(row[3]);
-                        data.LinkedTags = row[4].ToStringOrNull();
-                        data.ResolvedTagId = Convert.ToInt32(row[5]);
-                        data.Date = Convert.ToDateTime(row[6]);
+                        data.Duration = Convert.ToInt32(row[0]);
+                        data.TagId = Convert.ToInt32(row[3]);
+                        data.GroupName = row[4].ToStringOrNull();
+                        data.GroupColor = Convert.ToInt32(row[5]);
+                        data.DurationType = Convert.ToByte(row[1]);
+                        data.LinkedTags = row[6].ToStringOrNull();
+                        data.ResolvedTagId = Convert.ToInt32(row[7]);
+                        data.Date = Convert.ToDateTime(row[2]);
 
                         yield return data;
                     }

@@ -123,13 +123,5 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 DateTimeOffset.Parse(row.Get<string>("StartTime"), CultureInfo.InvariantCulture), DateTimeOffset.Parse(row.Get<string>("EndTime"), CultureInfo.InvariantCulture), row.Get<string>("TextData"))
         {
         }
-
-        /// <summary>
-        /// The shape the activity reader by group gives: no group or group list ids.
-        /// </summary>
-        public SourceActivity(int activityId, string displayName, bool hasGroup, bool hasGroupList, DateTimeOffset startTime, DateTimeOffset endTime, string textData)
-            : this(activityId, displayName, null, null, startTime, endTime, textData)
-        {
-        }
     }
 }

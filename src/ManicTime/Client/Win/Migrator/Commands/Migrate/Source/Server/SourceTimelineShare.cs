@@ -1,3 +1,5 @@
+using System;
+
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Server
 {
     /// <summary>
@@ -15,12 +17,14 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Server
 
         public string UpdateStateKey { get; set; }
 
-        public int UserId { get; set; }
+        public string OwnerEmail { get; set; }
 
-        public int Permission { get; set; }
+        public string SharedWithEmail { get; set; }
 
-        public string UserName { get; set; }
+        public string SharedWithTeamUniqueId { get; set; }
 
-        public string DisplayName { get; set; }
+        public DateTime Start { get; set; }
+
+        public string ThumbnailKey { get; set; }
     }
 }

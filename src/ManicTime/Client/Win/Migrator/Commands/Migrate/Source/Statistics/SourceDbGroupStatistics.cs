@@ -14,7 +14,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics
 
         public string GroupName { get; set; }
 
-        public int? ItemCount { get; set; }
+        public int? ItemId { get; set; }
 
         public SourceDbGroupStatistics()
         {

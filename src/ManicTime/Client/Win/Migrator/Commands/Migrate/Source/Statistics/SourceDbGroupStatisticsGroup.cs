@@ -30,7 +30,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics
         public const int COLUMN_CACHEDROWCOUNT = 10;
         public const int COLUMN_APPEARSINACTIVEGROUPING = 11;
 
-        public object GroupName { get; set; }
+        public string GroupName { get; set; }
 
         public string DisplayName { get; set; }
 
@@ -56,7 +56,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics
 
         public DateTime SummaryTag1 { get; set; }
 
-        public DateTime SummaryTag2 { get; set; }
+        public int SummaryTag2 { get; set; }
 
         public SourceDbGroupStatisticsGroup()
         {

@@ -25,6 +25,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics
 
         public int? TimelineId { get; set; }
 
+        public int Duration { get; set; }
+
         public int TagId { get; set; }
 
         public string GroupName { get; set; }

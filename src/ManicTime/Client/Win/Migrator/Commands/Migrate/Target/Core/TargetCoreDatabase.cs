@@ -64,10 +64,10 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
         /// </summary>
         public Task<ViewTimeline> CreateViewTimelineAsync(IDatabaseTransaction transaction, SourceTimeline sourceTimeline, string timelineKey, MigrationInfo migrationInfo, CancellationToken cancellationToken)
         {
-            string displayName, startTag, endTag;
+            string viewTimelineKey, schemaName, sourceAddress;
             Dictionary<string, object> privateProperties;
 
-            if (!UpdateViewTimeline(sourceTimeline, timelineKey, migrationInfo, out displayName, out endTag, out startTag, out privateProperties))
+            if (!UpdateViewTimeline(sourceTimeline, timelineKey, migrationInfo, out viewTimelineKey, out sourceAddress, out schemaName, out privateProperties))
             {
                 return Task.FromResult<ViewTimeline>(null);
             }
@@ -77,13 +77,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Core
                 var viewTimeline = new ViewTimeline
                 {
                     TimelineId = sourceTimeline.TimelineId,
-                    TimelineKey = displayName,
-                    SchemaName = startTag,
+                    TimelineKey = viewTimelineKey,
+                    SchemaName = schemaName,
                     DisplayName = sourceTimeline.DisplayName,
                     BaseSchemaName = string.IsNullOrEmpty(sourceTimeline.GenericTypeName) ? null : sourceTimeline.GenericTypeName,
                     DisplayOrder = sourceTimeline.DisplayOrder,
                     SourceType = sourceTimeline.SourceTypeName,
-                    SourceAddress = endTag,
+                    SourceAddress = sourceAddress,
                     UpdateInterval = sourceTimeline.UpdateInterval,
                     Properties = privateProperties
                 };

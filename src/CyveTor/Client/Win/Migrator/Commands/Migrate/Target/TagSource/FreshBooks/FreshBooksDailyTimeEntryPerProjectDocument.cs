@@ -25,13 +25,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource.FreshB
         }
 
         /// <summary>
-        /// Takes the date from the text before the first comma.
+        /// Takes the date from the text before the first comma, read as CreateIndex writes it.
         /// </summary>
         public DateTime GetDate()
         {
             var indexParts = this.Index.Split(new[] {','});
             var dateString = indexParts[0];
-            return DateTime.Parse(dateString);
+            return DateTime.Parse(dateString, CultureInfo.InvariantCulture);
         }
 
         /// <summary>

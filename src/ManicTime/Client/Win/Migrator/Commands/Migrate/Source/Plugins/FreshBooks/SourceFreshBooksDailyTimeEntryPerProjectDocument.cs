@@ -11,8 +11,6 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Plugins.FreshBoo
 
         public string[] PluginOwnedTimeEntryIds { get; set; }
 
-        public string DocumentId { get; set; }
-
-        public string Key { get; set; }
+        public bool IsConnected { get; set; }
     }
 }
