@@ -93,11 +93,6 @@ internal static class DisposableFactory
         return Create(name, context);
     }
 
-    public static IDisposable dui(string name, object context)
-    {
-        return Create(name, context);
-    }
-
     private sealed class ScopeEnd : IDisposable
     {
         private Action end;

@@ -26,19 +26,17 @@ internal partial class MigrationStartupService : IStartupService
 	internal sealed partial class CachedDelegates
 	{
 		/// <summary>
-		/// Reads the activity's id through a nullable lookup and unwraps it with .Value, so an
-		/// activity without an id throws InvalidOperationException here instead of yielding a
-		/// default.
+		/// Unwraps the activity's group id with .Value, so an activity without a group throws
+		/// InvalidOperationException here instead of yielding a default.
 		/// </summary>
 		internal int ResolveActivityId(SourceActivity activity)
 		{
-			int? activityId = ActivityIdConverter.dze(activity);
-			return activityId.Value;
+			return activity.GroupId.Value;
 		}
 
 		internal IEnumerable<int> EnumerateGroupIds(SourceGroupList groupList)
 		{
-			return GroupIdEnumerator.eac(groupList);
+			return groupList.GroupIds;
 		}
 
 		/// <summary>
@@ -47,23 +45,21 @@ internal partial class MigrationStartupService : IStartupService
 		/// </summary>
 		internal bool IsGroupIdValid(SourceGroup group)
 		{
-			int? groupId = GroupIdLookup.eay(group);
-			return groupId.HasValue;
+			return group.FolderId.HasValue;
 		}
 
 		internal int ResolveGroupId(SourceGroup group)
 		{
-			int? groupId = GroupIdLookup.eay(group);
-			return groupId.Value;
+			return group.FolderId.Value;
 		}
 
 		/// <summary>
-		/// Returns one of two embedded integers depending on whether the timeline's activity value
+		/// Returns one of two embedded integers depending on whether the timeline's source type name
 		/// matches a fixed string resource; a match selects index 0, anything else index 4.
 		/// </summary>
 		internal int GetTimelineStatus(SourceTimeline timeline)
 		{
-			if (!ComparisonHelper.dki(TimelineActivityReader.efq(timeline), StringResourceLoader.LookupString(13165)))
+			if (!ChangeLogSchemaChecker.AreEqual(timeline.SourceTypeName, StringResourceLoader.LookupString(13165)))
 			{
 				return EmbeddedData.GetInt(4);
 			}
@@ -71,12 +67,12 @@ internal partial class MigrationStartupService : IStartupService
 		}
 
 		/// <summary>
-		/// Same two-way choice as GetTimelineStatus, but the timeline's change value is compared
+		/// Same two-way choice as GetTimelineStatus, but the timeline's type name is compared
 		/// with the schema name built for the Application change log schema.
 		/// </summary>
 		internal int GetTimelineChangeStatus(SourceTimeline timeline)
 		{
-			if (!ComparisonHelper.dki(TimelineChangeReader.eeu(timeline), SchemaNameProvider.dws(SchemaNameFactory.dwq(ChangeLogSchemas.Application))))
+			if (!ChangeLogSchemaChecker.AreEqual(timeline.TypeName, SchemaNameProvider.GetName(SchemaNameFactory.GetSchemaInfo(ChangeLogSchemas.Application))))
 			{
 				return EmbeddedData.GetInt(4);
 			}
@@ -189,9 +185,9 @@ internal partial class MigrationStartupService : IStartupService
 		internal void ApplyChange(Change change)
 		{
 			changeQueue.Enqueue(change);
-			if (EntityTypeComparer.edy(ChangeEntityReader.ebw(change), EntityTypes.Activity))
+			if (string.Equals(change.EntityType, EntityTypes.Activity))
 			{
-				entityKeys.Add(EntityKeyFactory.ejw(change, EntityKeyTypeResolver.eju(timeline)));
+				entityKeys.Add(BuildEntityKey(change, ChangeLogSchemas.Get(timeline.SchemaName)));
 			}
 		}
 
@@ -201,9 +197,9 @@ internal partial class MigrationStartupService : IStartupService
 		/// </summary>
 		internal async Task ExecuteAsync()
 		{
-			using (DisposableFactory.dui(StringResourceLoader.LookupString(12452), null))
+			using (DisposableFactory.Create(StringResourceLoader.LookupString(12452), null))
 			{
-				Tuple<int, int> result = await ChangeLogSaver.eke(migrator, transaction, changeQueue, changeCount, SqlChangeLogFactory.eka(changeLog), ChangeLogIndexBuilder.eim(SqlChangeLogOptions.ekc(changeLog)), false, cancellationToken).ConfigureAwait(false);
+				Tuple<int, int> result = await migrator.MigrateChangeLogsInParallel(changeCount, changeQueue, changeLog.ChangesPerDocument, false, transaction, changeLog.Key, cancellationToken).ConfigureAwait(false);
 				// The saver returns a replacement changeCount, while its second result is added to
 				// totalCount; totalCount therefore grows across calls, so saves reporting 100 and
 				// then 50 give progress values of 100 and 150.

@@ -120,7 +120,7 @@ internal partial class MigrationStartupService : IStartupService
             var labels = new Dictionary<int, string>();
             var groupKeyRemapping = new Dictionary<string, int>();
             var groupListKeyRemapping = new Dictionary<string, int>();
-            ChangeLogSchema schema = EntityKeyTypeResolver.eju(timeline);
+            ChangeLogSchema schema = ChangeLogSchemas.Get(timeline.SchemaName);
 
             // Well-known document folders and computer-usage groups first; other timelines start
             // with their folders that carry a color.
@@ -332,76 +332,6 @@ internal partial class MigrationStartupService : IStartupService
 
         internal int GetActivityKey(SourceActivity activity) => activity.GroupListId.Value;
 
-        internal bool HasActivityValue(SourceActivity activity) => ActivityIdConverter.dze(activity).HasValue;
-    }
-
-    // Short names the decompiled code calls, each the readable member it names.
-    internal static class ActivityIdConverter
-    {
-        internal static int? dze(SourceActivity activity) => activity.GroupId;
-    }
-
-    internal static class GroupIdEnumerator
-    {
-        internal static IEnumerable<int> eac(SourceGroupList groupList) => groupList.GroupIds;
-    }
-
-    internal static class GroupIdLookup
-    {
-        internal static int? eay(SourceGroup group) => group.FolderId;
-    }
-
-    internal static class ComparisonHelper
-    {
-        internal static bool dki(string value, string otherValue) => ChangeLogSchemaChecker.AreEqual(value, otherValue);
-    }
-
-    internal static class TimelineActivityReader
-    {
-        internal static string efq(SourceTimeline timeline) => timeline.SourceTypeName;
-    }
-
-    internal static class TimelineChangeReader
-    {
-        internal static string eeu(SourceTimeline timeline) => timeline.TypeName;
-    }
-
-    internal static class EntityTypeComparer
-    {
-        internal static bool edy(string entityType, string otherEntityType) => string.Equals(entityType, otherEntityType);
-    }
-
-    internal static class ChangeEntityReader
-    {
-        internal static string ebw(Change change) => change.EntityType;
-    }
-
-    internal static class EntityKeyTypeResolver
-    {
-        internal static ChangeLogSchema eju(Timeline timeline) => ChangeLogSchemas.Get(timeline.SchemaName);
-    }
-
-    internal static class SqlChangeLogFactory
-    {
-        internal static int eka(SqlChangeLog changeLog) => changeLog.ChangesPerDocument;
-    }
-
-    internal static class SqlChangeLogOptions
-    {
-        internal static string ekc(SqlChangeLog changeLog) => changeLog.Key;
-    }
-
-    internal static class ChangeLogIndexBuilder
-    {
-        /// <summary>
-        /// A change log's documents are stored under its key.
-        /// </summary>
-        internal static string eim(string changeLogKey) => changeLogKey;
-    }
-
-    internal static class ChangeLogSaver
-    {
-        internal static Task<Tuple<int, int>> eke(MigrationStartupService migrator, IDatabaseTransaction transaction, ConcurrentQueue<Change> changeQueue, int changeCount, int batchSize, string tableName, bool flushAll, CancellationToken cancellationToken)
-            => migrator.MigrateChangeLogsInParallel(changeCount, changeQueue, batchSize, flushAll, transaction, tableName, cancellationToken);
+        internal bool HasActivityValue(SourceActivity activity) => activity.GroupId.HasValue;
     }
 }

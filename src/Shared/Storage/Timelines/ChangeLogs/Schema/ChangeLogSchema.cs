@@ -87,15 +87,11 @@ namespace Shared.Storage.Timelines.ChangeLogs.Schema
         public static ChangeLogSchema GetSchemaInfo(ChangeLogSchema schema) => schema;
 
         public static ChangeLogSchema GetSchemaInfo(ChangeLogSchemaDefinition definition) => definition.Schema;
-
-        public static ChangeLogSchema dwq(ChangeLogSchemaDefinition definition) => GetSchemaInfo(definition);
     }
 
     public static class SchemaNameProvider
     {
         public static string GetName(ChangeLogSchema schema) => schema.Name;
-
-        public static string dws(ChangeLogSchema schema) => GetName(schema);
     }
 
     public static class ChangeLogSchemaChecker

@@ -48,7 +48,5 @@ namespace Shared.Storage.Timelines.ChangeLogs.Indexes.EntityKey
     public static class EntityKeyFactory
     {
         public static EntityKeyValue Create(object value) => new EntityKeyValue(value);
-
-        public static EntityKeyItem ejw(Change change, Schema.ChangeLogSchema schema) => MigrationStartupService.BuildEntityKey(change, schema);
     }
 }
