@@ -42,8 +42,8 @@ internal partial class MigrationStartupService : IStartupService
       // Group lists are loaded in one batch up front; ids already remapped are filtered out so
       // they are not read again.
       int[] groupListIds = activities
-        .Where<SourceActivity>(CachedDelegates.Instance.IsActivityValid)
-        .Select<SourceActivity, int>(CachedDelegates.Instance.GetActivityKey)
+        .Where<SourceActivity>(CachedDelegates.Instance.HasGroupList)
+        .Select<SourceActivity, int>(CachedDelegates.Instance.GetGroupListId)
         .Distinct<int>()
         .Where<int>(context.ShouldLoadGroupList)
         .ToArray<int>();
@@ -62,8 +62,8 @@ internal partial class MigrationStartupService : IStartupService
       // Groups include those named directly by activities and those that are members of loaded
       // group lists, so list members can be written later.
       int[] groupIds = activities
-        .Where<SourceActivity>(CachedDelegates.Instance.HasActivityValue)
-        .Select<SourceActivity, int>(CachedDelegates.Instance.ResolveActivityId)
+        .Where<SourceActivity>(CachedDelegates.Instance.HasGroup)
+        .Select<SourceActivity, int>(CachedDelegates.Instance.GetGroupId)
         .Concat<int>(context.GroupLists.Values.SelectMany<SourceGroupList, int>(CachedDelegates.Instance.EnumerateGroupIds))
         .Distinct<int>()
         .Where<int>(context.ShouldLoadGroup)
@@ -81,8 +81,8 @@ internal partial class MigrationStartupService : IStartupService
       // Folders are found only through the loaded groups, so this step must run after the groups
       // are loaded.
       int[] folderIds = context.Groups.Values
-        .Where<SourceGroup>(CachedDelegates.Instance.IsGroupIdValid)
-        .Select<SourceGroup, int>(CachedDelegates.Instance.ResolveGroupId)
+        .Where<SourceGroup>(CachedDelegates.Instance.HasFolder)
+        .Select<SourceGroup, int>(CachedDelegates.Instance.GetFolderId)
         .Distinct<int>()
         .Where<int>(context.ShouldLoadFolder)
         .ToArray<int>();
@@ -213,10 +213,9 @@ internal partial class MigrationStartupService : IStartupService
     private static IEnumerable<SourceTimeline> OrderTimelines(
       IEnumerable<SourceTimeline> list)
     {
-      IEnumerable<SourceTimeline> sourceTimelines = list;
-      // Timelines are ordered by status first, then by change status.
-      IOrderedEnumerable<SourceTimeline> source = sourceTimelines.OrderBy<SourceTimeline, int>(CachedDelegates.Instance.GetTimelineStatus);
-      return source.ThenBy<SourceTimeline, int>(CachedDelegates.Instance.GetTimelineChangeStatus);
+      // Timelines are ordered by source type first, then by schema.
+      IOrderedEnumerable<SourceTimeline> source = list.OrderBy<SourceTimeline, int>(CachedDelegates.Instance.GetSourceTypeOrder);
+      return source.ThenBy<SourceTimeline, int>(CachedDelegates.Instance.GetSchemaOrder);
     }
 
     public Task StopAsync(CancellationToken cancellationToken) => Task.FromResult<bool>(true);

@@ -29,7 +29,7 @@ internal partial class MigrationStartupService : IStartupService
 		/// Unwraps the activity's group id with .Value, so an activity without a group throws
 		/// InvalidOperationException here instead of yielding a default.
 		/// </summary>
-		internal int ResolveActivityId(SourceActivity activity)
+		internal int GetGroupId(SourceActivity activity)
 		{
 			return activity.GroupId.Value;
 		}
@@ -40,15 +40,15 @@ internal partial class MigrationStartupService : IStartupService
 		}
 
 		/// <summary>
-		/// Pairs with ResolveGroupId: callers can test a group here first, because ResolveGroupId
-		/// unwraps the same nullable lookup and throws when it holds no value.
+		/// Pairs with GetFolderId: callers can test a group here first, because GetFolderId
+		/// unwraps the same folder id and throws when the group has none.
 		/// </summary>
-		internal bool IsGroupIdValid(SourceGroup group)
+		internal bool HasFolder(SourceGroup group)
 		{
 			return group.FolderId.HasValue;
 		}
 
-		internal int ResolveGroupId(SourceGroup group)
+		internal int GetFolderId(SourceGroup group)
 		{
 			return group.FolderId.Value;
 		}
@@ -57,7 +57,7 @@ internal partial class MigrationStartupService : IStartupService
 		/// Returns one of two embedded integers depending on whether the timeline's source type name
 		/// matches a fixed string resource; a match selects index 0, anything else index 4.
 		/// </summary>
-		internal int GetTimelineStatus(SourceTimeline timeline)
+		internal int GetSourceTypeOrder(SourceTimeline timeline)
 		{
 			if (!ChangeLogSchemaChecker.AreEqual(timeline.SourceTypeName, StringResourceLoader.LookupString(13165)))
 			{
@@ -67,10 +67,10 @@ internal partial class MigrationStartupService : IStartupService
 		}
 
 		/// <summary>
-		/// Same two-way choice as GetTimelineStatus, but the timeline's type name is compared
+		/// Same two-way choice as GetSourceTypeOrder, but the timeline's type name is compared
 		/// with the schema name built for the Application change log schema.
 		/// </summary>
-		internal int GetTimelineChangeStatus(SourceTimeline timeline)
+		internal int GetSchemaOrder(SourceTimeline timeline)
 		{
 			if (!ChangeLogSchemaChecker.AreEqual(timeline.TypeName, SchemaNameProvider.GetName(SchemaNameFactory.GetSchemaInfo(ChangeLogSchemas.Application))))
 			{

@@ -328,10 +328,10 @@ internal partial class MigrationStartupService : IStartupService
     {
         internal static readonly CachedDelegates Instance = new CachedDelegates();
 
-        internal bool IsActivityValid(SourceActivity activity) => activity.GroupListId.HasValue;
+        internal bool HasGroupList(SourceActivity activity) => activity.GroupListId.HasValue;
 
-        internal int GetActivityKey(SourceActivity activity) => activity.GroupListId.Value;
+        internal int GetGroupListId(SourceActivity activity) => activity.GroupListId.Value;
 
-        internal bool HasActivityValue(SourceActivity activity) => activity.GroupId.HasValue;
+        internal bool HasGroup(SourceActivity activity) => activity.GroupId.HasValue;
     }
 }
