@@ -105,7 +105,7 @@ internal partial class MigrationStartupService : IStartupService
 
 		private SourceTimeline[] sourceTimelines;
 
-		private Dictionary<SourceTimeline, int> sourceTimelineBters;
+		private Dictionary<SourceTimeline, int> activityCounts;
 
 		private int keepTracking;
 

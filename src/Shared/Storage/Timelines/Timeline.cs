@@ -17,16 +17,16 @@ namespace Shared.Storage.Timelines
     }
 
     /// <summary>
-    /// Type of the first result of the decompiled per-timeline change-log migration; nothing
-    /// reads it, so it carries no members.
+    /// Type of the first result of the per-timeline change-log migration; nothing reads it, so it
+    /// carries no members.
     /// </summary>
     public class ChangeLog
     {
     }
 
     /// <summary>
-    /// Types of two fields of the decompiled timeline-migration state machine; the method written
-    /// in its place keeps no such value, so they carry no members.
+    /// Types of two fields of the timeline-migration state machine; MigrateTimelinesAsync keeps no
+    /// such value, so they carry no members.
     /// </summary>
     public sealed class MigrationCursor
     {
