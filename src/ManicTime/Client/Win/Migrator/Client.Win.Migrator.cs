@@ -45,13 +45,11 @@ class Program
             e.Cancel = true;
             cancellationTokenSource.Cancel();
         };
-        int result;
         var runTask = RunAsync(args, cancellationTokenSource.Token);
         // Main cannot be async on this framework, so it blocks here; a fault inside RunAsync would
         // surface as an AggregateException.
         runTask.Wait();
-        result = runTask.Result;
-        return result;
+        return runTask.Result;
     }
 
     private static async Task<int> RunAsync(string[] args, CancellationToken cancellationToken)

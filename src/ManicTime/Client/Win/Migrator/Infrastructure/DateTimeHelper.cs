@@ -46,7 +46,7 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure
                 throw new ArgumentNullException("time");
             }
 
-            return string.Format(CultureInfo.InvariantCulture, "{0:" + SqlFormat + "}", (object) time);
+            return string.Format(CultureInfo.InvariantCulture, "{0:" + SqlFormat + "}", time);
         }
 
         public static string ToSqlString(this DateTimeOffset time)
@@ -61,7 +61,7 @@ namespace ManicTime.Client.Win.Migrator.Infrastructure
                 throw new ArgumentNullException("time");
             }
 
-            return string.Format(CultureInfo.InvariantCulture, "{0:" + SqlFormat + "}", (object) time);
+            return string.Format(CultureInfo.InvariantCulture, "{0:" + SqlFormat + "}", time);
         }
 
         public static DateTime ParseJsonDateTime(this string time)

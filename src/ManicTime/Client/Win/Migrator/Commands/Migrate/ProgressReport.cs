@@ -49,10 +49,8 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
 
         void ReportProgress(int progress)
         {
-            int prev = this.progress;
-            int curr = progress;
             // Logs only when the rounded total changes.
-            if (prev == curr)
+            if (this.progress == progress)
                 return;
             this.progress = progress;
 
