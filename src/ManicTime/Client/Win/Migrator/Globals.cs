@@ -25,7 +25,7 @@ namespace ManicTime.Client.Win.Migrator
             ApplicationComponentContext = new ApplicationConfigurator()
                 .WithAssembly(typeof(Globals).Assembly)
                 .WithInstance(commandLine)
-                .WithInstance(new GlobalAppSettings(new MigratorSettingsSourceSource(commandLine.Settings)))
+                .WithInstance(new GlobalAppSettings(new MigratorSettingsSource(commandLine.Settings)))
                 .Configure();
         }
     }

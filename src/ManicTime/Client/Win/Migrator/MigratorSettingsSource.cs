@@ -5,9 +5,9 @@ using Oblatix.ManicTime.Shared.AppSettings;
 
 namespace ManicTime.Client.Win.Migrator
 {
-    public class MigratorSettingsSourceSource : MemorySettingsSource, IDynamicSettingsSourceUpdater
+    public class MigratorSettingsSource : MemorySettingsSource, IDynamicSettingsSourceUpdater
     {
-        public MigratorSettingsSourceSource(DynamicSettings settings)
+        public MigratorSettingsSource(DynamicSettings settings)
             : base(settings)
         {
         }

@@ -7,7 +7,7 @@ namespace Oblatix.ManicTime.Shared.AppSettings
     {
         public const string SourceDataDirectory = "SourceDataDirectory";
         public const string DataDirectory = "DataDirectory";
-        public const string TrackedDataDataDatabasePath = "TrackedDataDatabasePath";
+        public const string TrackedDataDatabasePath = "TrackedDataDatabasePath";
         public const string DatabasePassword = "DatabasePassword";
         public const string DatabaseProvider = "DatabaseProvider";
         public const string ConnectionString = "ConnectionString";

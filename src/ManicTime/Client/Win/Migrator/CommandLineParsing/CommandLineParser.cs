@@ -10,7 +10,7 @@ namespace ManicTime.Client.Win.Migrator.CommandLineParsing
         /// <summary>
         /// The settings that may follow the command, each as Key=Value (key case-insensitive).
         /// </summary>
-        static readonly string[] SettingKeys = { As.SourceDataDirectory, As.DataDirectory, As.TrackedDataDataDatabasePath, As.DatabasePassword };
+        static readonly string[] SettingKeys = { As.SourceDataDirectory, As.DataDirectory, As.TrackedDataDatabasePath, As.DatabasePassword };
 
         public static CommandLineParserResult Parse(string[] args)
         {

@@ -38,7 +38,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
         public async Task<StartupServiceStartResult> StartAsync(CancellationToken cancellationToken)
         {
             var settingsSnapshot = _appSettings.GetCurrent();
-            var databaseFileName = settingsSnapshot.GetValue(As.TrackedDataDataDatabasePath)?.ToString() ?? _sourceDatabaseFileName;
+            var databaseFileName = settingsSnapshot.GetValue(As.TrackedDataDatabasePath)?.ToString() ?? _sourceDatabaseFileName;
             _databasePath = Path.Combine(settingsSnapshot.GetSourceDataDirectory(), databaseFileName);
             _temporaryExportDatabasePath = Path.Combine(settingsSnapshot.GetDataDirectory(), GetTemporaryFilePath(databaseFileName));
             _targetDatabasePath = Path.Combine(settingsSnapshot.GetSourceDataDirectory(), _tempDatabaseFileName);
@@ -105,7 +105,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate
                 ConsoleHelper.Write(new ConsoleEntry.Info(ConsoleMessages.MovingTargetDatabase));
                 File.Move(_temporaryTargetDatabasePath, _targetDatabasePath);
 
-                if (string.IsNullOrEmpty((string)settingsSnapshot.GetValue(As.TrackedDataDataDatabasePath)))
+                if (string.IsNullOrEmpty((string)settingsSnapshot.GetValue(As.TrackedDataDatabasePath)))
                 {
                     ConsoleHelper.Write(new ConsoleEntry.Info(ConsoleMessages.DeletingSourceDatabase));
                     File.Delete(_databasePath);
