@@ -7,7 +7,7 @@ using Oblatix.ManicTime.Shared.AppSettings;
 using Oblatix.ManicTime.Shared;
 using Xunit;
 
-// Job 12: settings, their fixes and the servers.
+// Settings, their fixes and the servers.
 [Collection(TestSource.InProcess)]
 public class SettingsTests : IDisposable
 {
@@ -31,7 +31,7 @@ public class SettingsTests : IDisposable
     private JObject TargetSettings() => source.Documents("DynamicSettings").Single();
 
     [Fact]
-    public void Job12_MigrateWritesCopiedFixedSettingsVersionAndServers()
+    public void MigrateWritesCopiedFixedSettingsVersionAndServers()
     {
         source.Exec("insert into servers (data) values ('{\"ServerId\":1,\"Url\":\"http://one\"}'), ('{\"ServerId\":2,\"Url\":\"http://two\",\"Password\":\"pw\",\"SyncTagsFromServer\":true}')");
         Settings("/elsewhere", false);

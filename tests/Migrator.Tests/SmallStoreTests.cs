@@ -3,7 +3,7 @@ using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-// Jobs 7-11 and 14: the small stores, through one run of the program on a source holding data for each.
+// The small stores, through one run of the program on a source holding data for each.
 public class SmallStoreTests : IClassFixture<SmallStoreTests.Migrated>
 {
     public sealed class Migrated : IDisposable
@@ -58,7 +58,7 @@ public class SmallStoreTests : IClassFixture<SmallStoreTests.Migrated>
     private string TimelineKey(int sourceId) => (string)source.Documents("ViewTimeline").Single(x => (int)x["TimelineId"] == sourceId)["TimelineKey"];
 
     [Fact]
-    public void Job7_StatisticsGroupsSplitIntoGroupAndTopStatistics()
+    public void StatisticsGroupsSplitIntoGroupAndTopStatistics()
     {
         var groups = source.Documents("StatisticsGroupDto");
 
@@ -77,7 +77,7 @@ public class SmallStoreTests : IClassFixture<SmallStoreTests.Migrated>
     }
 
     [Fact]
-    public void Job8_TimesheetsKeepRangeRoundingAndRemappedTimelines()
+    public void TimesheetsKeepRangeRoundingAndRemappedTimelines()
     {
         var timesheets = source.Documents("Timesheet");
 
@@ -95,7 +95,7 @@ public class SmallStoreTests : IClassFixture<SmallStoreTests.Migrated>
     }
 
     [Fact]
-    public void Job9_LastTagsAreMapped()
+    public void LastTagsAreMapped()
     {
         Assert.Equal("Active", (string)source.Documents("LastActiveTagController").Single()["Name"]);
         Assert.Equal("n", (string)source.Documents("LastStopwatchTag").Single()["Notes"]);
@@ -108,7 +108,7 @@ public class SmallStoreTests : IClassFixture<SmallStoreTests.Migrated>
     }
 
     [Fact]
-    public void Job10_RecentSearchesFollowMigratedTimelines()
+    public void RecentSearchesFollowMigratedTimelines()
     {
         var searches = source.Documents("RecentSearches").Single()["Searches"];
 
@@ -117,7 +117,7 @@ public class SmallStoreTests : IClassFixture<SmallStoreTests.Migrated>
     }
 
     [Fact]
-    public void Job11_QuickBooksSettingsCopied()
+    public void QuickBooksSettingsCopied()
     {
         var settings = source.Documents("QuickBooksSettings").Single();
 
@@ -128,7 +128,7 @@ public class SmallStoreTests : IClassFixture<SmallStoreTests.Migrated>
     }
 
     [Fact]
-    public void Job14_TagShortcutsAndPinnedTags()
+    public void TagShortcutsAndPinnedTagsAreCopied()
     {
         var shortcuts = source.Documents("TagShortcut");
         var pinned = source.Documents("PinnedTag");

@@ -5,7 +5,7 @@ using ManicTime.Client.Win.Migrator.Commands.Migrate;
 using ManicTime.Client.Win.Migrator.Infrastructure.ConsoleWriting;
 using Xunit;
 
-// Jobs 1-4 and 15: the start path, on a source with the readers' tables and no rows.
+// The start path, on a source with the readers' tables and no rows.
 [Collection(TestSource.InProcess)]
 public class StartTests
 {

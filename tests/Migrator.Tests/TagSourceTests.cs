@@ -6,7 +6,7 @@ using ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-// Job 13: tag source instances and their cached tag combinations.
+// Tag source instances and their cached tag combinations.
 public class TagSourceTests : IDisposable
 {
     private readonly TestSource source = new TestSource();
@@ -40,7 +40,7 @@ public class TagSourceTests : IDisposable
     /// Kept instances are rebuilt and saved under new ids; only cached ones get a list, keyed by that id.
     /// </summary>
     [Fact]
-    public void Job13_MigrateSavesKeptInstancesAndTheirCachedListsUnderNewIds()
+    public void MigrateSavesKeptInstancesAndTheirCachedListsUnderNewIds()
     {
         source.Migrate();
 

@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 using Shared.Storage.Timelines.ChangeLogs;
 using Xunit;
 
-// Jobs 5 and 6: timelines and their activity data, through the program on a source built from
+// Timelines and their activity data, through the program on a source built from
 // example/source-schema.sql.
 public class TimelineTests : IDisposable
 {
@@ -38,7 +38,7 @@ public class TimelineTests : IDisposable
         => source.Query("select Content from \"Contents_" + changeLogKey + "\" order by Id").SelectMany(x => ChangeLogDocument.Decompress((byte[])x[0]).Changes).ToArray();
 
     [Fact]
-    public void Job5_EverySourceTimelineButTheBadServerOneBecomesAViewTimeline()
+    public void EverySourceTimelineButTheBadServerOneBecomesAViewTimeline()
     {
         Timeline(1, "Applications", null);
         Timeline(3, "Other", null);
@@ -69,7 +69,7 @@ public class TimelineTests : IDisposable
     }
 
     [Fact]
-    public void Job6_ActivityDataBecomesRemappedChangesInCompressedDocuments()
+    public void ActivityDataBecomesRemappedChangesInCompressedDocuments()
     {
         Timeline(1, "Applications", null);
         source.Exec("insert into Folders values (1, 1, 'F1', 5, 'f1'), (2, 1, 'F2', 6, 'f2')");
