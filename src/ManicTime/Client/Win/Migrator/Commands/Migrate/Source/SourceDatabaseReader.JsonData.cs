@@ -26,8 +26,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 {
                     // A NULL column fails this cast. JSON text "null" yields a null element rather
                     // than being skipped.
-                    var sourceTagShortcut = JsonConvert.DeserializeObject<SourceTagShortcut>((string)row[0]);
-                    yield return sourceTagShortcut;
+                    yield return JsonConvert.DeserializeObject<SourceTagShortcut>((string)row[0]);
                 }
             }
         }
@@ -40,8 +39,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 var sql = "SELECT data FROM tag_source_instances ORDER BY last_sync_server_time;";
                 foreach (var row in connection.ExecuteEnumerable(sql))
                 {
-                    var document = JsonConvert.DeserializeObject<SourceTagSourceInstanceDocument>((string)row[0]);
-                    yield return document;
+                    yield return JsonConvert.DeserializeObject<SourceTagSourceInstanceDocument>((string)row[0]);
                 }
             }
         }
@@ -55,8 +53,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 var sql = "SELECT data FROM tag_source_instance_caches;";
                 foreach (var row in connection.ExecuteEnumerable(sql))
                 {
-                    var document = JsonConvert.DeserializeObject<SourceTagSourceInstanceCacheDocument>((string)row[0]);
-                    yield return document;
+                    yield return JsonConvert.DeserializeObject<SourceTagSourceInstanceCacheDocument>((string)row[0]);
                 }
             }
         }

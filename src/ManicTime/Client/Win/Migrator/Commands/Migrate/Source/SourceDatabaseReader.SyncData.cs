@@ -239,9 +239,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
                 var sql = "SELECT CAST(MaxValue as int) FROM SYSTEM_SEQUENCES WHERE Name = @sequenceName";
                 // The name is passed as a parameter, so it is never spliced into the SQL text.
-                var query = connection.ExecuteScalar<int?>(sql, new KeyValuePair<string, object>("@sequenceName", sequenceName));
-
-                return query;
+                return connection.ExecuteScalar<int?>(sql, new KeyValuePair<string, object>("@sequenceName", sequenceName));
             }
         }
 

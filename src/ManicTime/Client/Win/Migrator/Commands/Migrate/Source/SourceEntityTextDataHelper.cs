@@ -26,8 +26,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                 if (!textData.StartsWith("<"))
                 {
                     textData =
-                        SourceEntityTextDataEncryptionHelper.DecryptFromBase64EncodedBlob(textData =
-                                                                                          textData.Substring(1));
+                        SourceEntityTextDataEncryptionHelper.DecryptFromBase64EncodedBlob(textData.Substring(1));
                 }
 
                 // Decryption may give an empty string, which yields nothing rather than a parse
@@ -63,7 +62,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
                             }
 
                             yield return
-                                new KeyValuePair<string, object>(entityValue.Attribute("Name").Value, (object)mappedId);
+                                new KeyValuePair<string, object>(entityValue.Attribute("Name").Value, mappedId);
                             continue;
                         }
 
