@@ -57,7 +57,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source {
                     // The member map is read in full before the list query runs, so each list row
                     // below can look up its group ids. Both queries use the same GroupId filter,
                     // so every GroupListId returned below has an entry here.
-                    var checkLists = source.Query(
+                    var groupIdsByListId = source.Query(
                         $"SELECT GroupListId, GroupId FROM [GroupLists] WHERE GroupId in ({string.Join(",", groupIds)})")
                         .Select(x => new {ListId = (int) x[0], GroupId = (int) x[1]})
                         .GroupBy(x => x.ListId)
@@ -79,13 +79,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source {
                             Convert.ToInt32(row[0]),
                             row[1].ToString(),
                             Convert.ToBoolean(row[2]),
-                            checkLists[Convert.ToInt32(row[0])]);
+                            groupIdsByListId[Convert.ToInt32(row[0])]);
                     }
                 }
             }
         }
 
-        public IEnumerable<SourceActivity> GetActivities(CancellationToken cancelToken, int filterId) {
+        public IEnumerable<SourceActivity> GetActivities(CancellationToken cancelToken, int groupId) {
             using (var source = CreateDatabaseConnection(cancelToken)) {
                 cancelToken.ThrowIfCancellationRequested();
                 IDisposable timer = Profiler.Measure("SourceDatabaseReader.GetActivities", null);
@@ -99,7 +99,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source {
                         "StartTime, " + // 4
                         "EndTime, " + // 5
                         "TextData " + // 6
-                        $"FROM [Activities] WHERE GroupId = {filterId}")) {
+                        $"FROM [Activities] WHERE GroupId = {groupId}")) {
                         // Disposing the timer on the first row means it measures only the time
                         // until the query returns its first result, not the time the caller spends
                         // consuming rows. It is set to null so the finally block does not dispose
@@ -109,12 +109,12 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source {
                         cancelToken.ThrowIfCancellationRequested();
                         yield return new SourceActivity(
                             Convert.ToInt32(row[0]),
-                            Convert.ToString(row[1], (IFormatProvider)null),
+                            Convert.ToString(row[1], null),
                             row[2] == null ? (int?)null : Convert.ToInt32(row[2]),
                             row[3] == null ? (int?)null : Convert.ToInt32(row[3]),
                             DateTimeOffset.Parse(Convert.ToString(row[4], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture),
                             DateTimeOffset.Parse(Convert.ToString(row[5], CultureInfo.InvariantCulture), CultureInfo.InvariantCulture),
-                            Convert.ToString(row[6], (IFormatProvider)null));
+                            Convert.ToString(row[6], null));
                     }
                 } finally {
                     // This covers a query that returns no rows or throws before the first row,
@@ -124,7 +124,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source {
             }
         }
 
-        public IEnumerable<ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics.SourceDbGroupStatistics>
+        public IEnumerable<SourceDbGroupStatistics>
             GetGroupStatisticsByGroup(CancellationToken cancelToken)
         {
             using (Profiler.Measure("SourceDatabaseReader.GetStatistics", null)) {
@@ -136,8 +136,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source {
                         // GroupId is read through its string form, so any column type whose text
                         // is an integer is accepted. A value outside the int range throws.
                         var groupId = int.Parse(row[0].ToString());
-                        yield return (ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics.SourceDbGroupStatistics.
-                            Create(source, groupId));
+                        yield return SourceDbGroupStatistics.Create(source, groupId);
                     }
                 }
             }

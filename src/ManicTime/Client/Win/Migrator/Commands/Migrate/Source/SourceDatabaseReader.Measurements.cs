@@ -41,8 +41,8 @@ idle*/, 0x2 /* fallback to null */ ), -1)";
 
                         group.GroupId = Convert.ToInt32(row[0]);
                         group.GroupName = row[3].ToStringOrNull();
-                        group.SummaryTag1 = Convert.ToDateTime(row[1]);
-                        group.SummaryTag2 = Convert.ToInt32(row[2]);
+                        group.StartTime = Convert.ToDateTime(row[1]);
+                        group.TagId = Convert.ToInt32(row[2]);
 
                         yield return group;
                     }

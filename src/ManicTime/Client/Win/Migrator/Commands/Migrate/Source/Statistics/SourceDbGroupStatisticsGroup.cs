@@ -54,9 +54,9 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics
 
         public int GroupItemCacheActive { get; set; }
 
-        public DateTime SummaryTag1 { get; set; }
+        public DateTime StartTime { get; set; }
 
-        public int SummaryTag2 { get; set; }
+        public int TagId { get; set; }
 
         public SourceDbGroupStatisticsGroup()
         {
