@@ -21,7 +21,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins {
         /// values so unknown types pass through unchanged.
         /// </summary>
         public static bool MigrateTargetValues(SourceTimeline sourceTimeline, string timelineKey, MigrationInfo migrationInfo, out string viewTimelineKey, out string sourceAddress, out string schemaName, out Dictionary<string, object> properties) {
-            var typeId = sourceTimeline.SourceTypeName;
+            var sourceTypeName = sourceTimeline.SourceTypeName;
             viewTimelineKey = timelineKey;
             schemaName = sourceTimeline.TypeName;
             sourceAddress = sourceTimeline.SourceAddress;
@@ -30,7 +30,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Plugins {
             properties = null;
             // Type strings are matched exactly, lower case; any other casing falls to the default
             // branch.
-            switch (typeId) {
+            switch (sourceTypeName) {
                 case "outlookcalendar":
                     return OutlookCalendarHelper.MigrateTargetValues(sourceTimeline.TextData, out properties);
                 case "moves":

@@ -1,7 +1,6 @@
 using Shared.Storage.DocumentDb;
 using System.Threading;
 using System.Threading.Tasks;
-using System;
 
 namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Statistics
 {
@@ -25,7 +24,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.Statistics
                         .HasIndex(x => new { x.Name }, true)
                         .HasIndex(x => x.UpdatedUtcTime)
                         .Ignore(x => x.Timestamp)
-                        .WithMetadata((p, m) => p.SetMetadata(Convert.ToInt32(m.Id), m.Timestamp, m.UpdatedUtcTime)));
+                        .WithMetadata((p, m) => p.SetMetadata(m.Id, m.Timestamp, m.UpdatedUtcTime)));
         }
 
         public async Task<StatisticsGroupDto> SaveAsync(StatisticsGroupDto statisticsGroup, CancellationToken cancellationToken)

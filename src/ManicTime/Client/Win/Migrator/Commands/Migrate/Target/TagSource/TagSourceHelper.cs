@@ -53,13 +53,13 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 				while (enumerator.MoveNext())
 				{
 					SourceTagSourceInstanceDocument sourceEntity = enumerator.Current;
-					string entityType = sourceEntity.ServiceProviderId;
+					string serviceProviderId = sourceEntity.ServiceProviderId;
 					SourceTagSourceInstanceDocument sourceTagSourceInstanceDocument;
-					if (entityType == "CalendarEventTagSource")
+					if (serviceProviderId == "CalendarEventTagSource")
 					{
 						sourceTagSourceInstanceDocument = ServerTagsHelper.MigrateDocument(sourceEntity, migrationInfo);
 					}
-					else if (entityType == "BrowserUrlTagSource")
+					else if (serviceProviderId == "BrowserUrlTagSource")
 					{
 						sourceTagSourceInstanceDocument = FreshBooksHelper.MigrateDocument(sourceEntity, sourceReader, cancellationToken);
 					}
@@ -67,10 +67,9 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 					{
 						sourceTagSourceInstanceDocument = sourceEntity;
 					}
-					SourceTagSourceInstanceDocument sourceTagSourceInstanceDocument2 = sourceTagSourceInstanceDocument;
-					if (sourceTagSourceInstanceDocument2 != null)
+					if (sourceTagSourceInstanceDocument != null)
 					{
-						yield return sourceTagSourceInstanceDocument2;
+						yield return sourceTagSourceInstanceDocument;
 					}
 				}
 			}
@@ -83,8 +82,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 			tagSourceInstanceDocument.Name = s.Name;
 			tagSourceInstanceDocument.StartingTags = s.StartingTags;
 			tagSourceInstanceDocument.IsApprovedTagSource = s.IsApprovedTagSource;
-			TagSourceInstanceDocument tagSourceInstanceDocument2 = tagSourceInstanceDocument;
-			tagSourceInstanceDocument2.Settings = (ExpandoObject)s.Settings;
+			tagSourceInstanceDocument.Settings = (ExpandoObject)s.Settings;
 			return tagSourceInstanceDocument;
 		}
 
@@ -95,7 +93,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 		{
 			string text = s.SerializedSettings;
 			// A null SerializedSettings is replaced with an empty string before it is deserialized.
-			if ((text == null ? 0 : 1) == 0)
+			if (text == null)
 			{
 				text = string.Empty;
 			}
@@ -106,7 +104,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 
 		private static TagCombinationListDto CreateTagSourceInstanceCacheDocument(SourceTagSourceInstanceCacheDocument sourceEntity, int targetId)
 		{
-			if ((sourceEntity == null ? 0 : 1) == 0)
+			if (sourceEntity == null)
 			{
 				return null;
 			}
