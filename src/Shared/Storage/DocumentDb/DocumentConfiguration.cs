@@ -35,16 +35,6 @@ namespace Shared.Storage.DocumentDb
             return this;
         }
 
-        public DocumentConfiguration<T> Id(Expression<Func<T, object>> id)
-        {
-            return HasKey(id);
-        }
-
-        public DocumentConfiguration<T> PrimaryKey(Expression<Func<T, object>> id)
-        {
-            return HasKey(id);
-        }
-
         /// <summary>
         /// An id of 0 is always drawn from the store's sequence on create, so this only keeps the chain.
         /// </summary>
@@ -98,16 +88,6 @@ namespace Shared.Storage.DocumentDb
         {
             Result = result;
             return this;
-        }
-
-        public DocumentConfiguration<T> Version(Func<T, DocumentMetadata, T> result)
-        {
-            return WithMetadata(result);
-        }
-
-        public DocumentConfiguration<T> JsonConverter(Func<T, DocumentMetadata, T> result)
-        {
-            return WithMetadata(result);
         }
 
         private static PropertyInfo GetProperty(Expression<Func<T, object>> expression)

@@ -20,16 +20,16 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
             db.Configure(
                 DocumentConfiguration.Create<
                     TagCombinationListDto>()
-                .Id(tagCombinationList => tagCombinationList
+                .HasKey(tagCombinationList => tagCombinationList
                     .TagCombinationListId)
                 .KeyBy(tagCombinationList =>
                     tagCombinationList.TagCombinationListId.ToString())
                 .IndexBy(tagCombinationList =>
                     tagCombinationList.Timestamp.ToString())
-                .Version(
+                .WithMetadata(
                     (tagCombinationList, documentMetadata) => {
-                        // When a document is versioned, the list id is overwritten with the id
-                        // from the document metadata.
+                        // A document handed back has its list id overwritten with the id from
+                        // the document metadata.
                         tagCombinationList.TagCombinationListId =
                             documentMetadata.Id;
                         return tagCombinationList;

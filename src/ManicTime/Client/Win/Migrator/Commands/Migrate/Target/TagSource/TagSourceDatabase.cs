@@ -17,7 +17,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
 
         /// <summary>
         /// The configuration is applied in the constructor, so the store knows the key, indexes and
-        /// converter before the first SaveAsync.
+        /// metadata mapping before the first SaveAsync.
         /// </summary>
         public TagSourceInstanceDatabase(DocumentDatabase documentDatabase)
         {
@@ -26,11 +26,11 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Target.TagSource
             documentDatabase
                 .Configure(
                     DocumentConfiguration.Create<TagSourceInstanceDocument>()
-                        .PrimaryKey(document => document.TagSourceInstanceId)
+                        .HasKey(document => document.TagSourceInstanceId)
                         .WithIndex(document => document.ServiceProviderId, document => document.Name)
                         .WithIndex(document => document.Timestamp)
                         .WithIndex(document => document.UpdatedUtcTime)
-                        .JsonConverter(
+                        .WithMetadata(
                             (document, metadata) => new TagSourceInstanceDocument(
                                 metadata.Id,
                                 document.ServiceProviderId,
