@@ -24,16 +24,14 @@ internal static class TimesheetMigrator
     {
         var target = new Timesheet();
 
-        SourceDateRangeViewSave sourceTimeSheetDate = sourceTimeSheet.DateRangeViewSave;
-        SourceDateRangeType? rangeType = sourceTimeSheetDate?.DateRangeType;
-        int? rangeTypeValue = (int?) rangeType;
+        SourceDateRangeViewSave dateRange = sourceTimeSheet.DateRangeViewSave;
 
         // A missing date range is stored as -1, outside the range of enum values.
-        target.DateRangeType = rangeTypeValue ?? -1;
+        target.DateRangeType = (int?) dateRange?.DateRangeType ?? -1;
 
         // Null when there is no date range, rather than an empty string.
-        target.StartDate = sourceTimeSheetDate?.From.ToString();
-        target.EndDate = sourceTimeSheetDate?.To.ToString();
+        target.StartDate = dateRange?.From.ToString();
+        target.EndDate = dateRange?.To.ToString();
 
         target.RoundingType = sourceTimeSheet.RoundViewSave.EnableRounding ? (int) sourceTimeSheet.RoundViewSave.RoundingOption : -1;
         target.RoundingValue = sourceTimeSheet.RoundViewSave.RoundingPrecision;
@@ -112,8 +110,8 @@ internal static class TimesheetMigrator
 
         ViewTimeline viewTimeline = migrationInfo.Timelines[currentSystemID];
 
-        // The prefix depends on the timeline type: one type keys by SystemId, another by Name, and
-        // every other type by Id.
+        // The prefix depends on the timeline type: one type keys by TimelineId, another by
+        // DisplayName, and every other type by TimelineKey.
         if (viewTimeline.SourceType == StringResourceLoader.LookupString(13165))
         {
             newPath = StringResourceLoader.LookupString(12570) + viewTimeline.TimelineId;
