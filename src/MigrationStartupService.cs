@@ -60,7 +60,7 @@ internal partial class MigrationStartupService : IStartupService
 
     #region private methods
 
-    private Change[] BuildChanges(string sourceChangeLogSchemaName, ChangeLogSchema changeLogSchema, Dictionary<int, int> documentIdentitifierMappings, Dictionary<int, int> activityIdentitifierMappings, Dictionary<int, string> documentKeysByFolderId, Dictionary<string, int> colorIdentitifierMappings, CancellationToken cancellationToken)
+    private Change[] BuildChanges(string sourceChangeLogSchemaName, ChangeLogSchema changeLogSchema, Dictionary<int, int> folderRemapping, Dictionary<int, int> groupRemapping, Dictionary<int, string> labelsList, Dictionary<string, int> groupKeyRemapping, CancellationToken cancellationToken)
     {
         using (Logger.CreateScope(StringResourceLoader.LookupString(12820), null))
         {
@@ -93,7 +93,7 @@ internal partial class MigrationStartupService : IStartupService
                 // change ids follow that order rather than dictionary order.
                 foreach (SourceFolder sourceDocumentFolder in documentKeysToLookup.Select(x => sourceDocumentFoldersById.Values.First(f => f.Key == x)))
                 {
-                    TryAddFolderChange(sourceChangeLogSchemaName, sourceDocumentFolder.FolderId, documentIdentitifierMappings, sourceDocumentFoldersById, migratedChangeLogs, ref destinationRandomSequence, ref nextDocumentChangeLogId);
+                    TryAddFolderChange(sourceChangeLogSchemaName, sourceDocumentFolder.FolderId, folderRemapping, sourceDocumentFoldersById, migratedChangeLogs, ref destinationRandomSequence, ref nextDocumentChangeLogId);
                 }
 
                 return migratedChangeLogs.ToArray();
@@ -120,9 +120,9 @@ internal partial class MigrationStartupService : IStartupService
                 RandomSequence destinationRandomSequence = null;
                 var nextActiveChangeLogId = 0;
 
-                // Only activity groups whose id already has a document mapping are looked up, and
+                // Only the groups' folders that already have a folder mapping are looked up, and
                 // the extra query is skipped when there are none.
-                int[] sourceActivityFolderIds = sourceComputerUsageGroupsById.Values.Where(x => x.FolderId.HasValue).Select(x => x.FolderId.Value).Distinct().Where(x => documentIdentitifierMappings.Keys.Contains(x)).ToArray();
+                int[] sourceActivityFolderIds = sourceComputerUsageGroupsById.Values.Where(x => x.FolderId.HasValue).Select(x => x.FolderId.Value).Distinct().Where(x => folderRemapping.Keys.Contains(x)).ToArray();
                 var activitySourceFoldersById = new Dictionary<int, SourceFolder>();
                 if (sourceActivityFolderIds.Any())
                     activitySourceFoldersById.AddRange(sourceReader.GetFolders(sourceActivityFolderIds, cancellationToken).ToDictionary(x => x.FolderId));
@@ -130,7 +130,7 @@ internal partial class MigrationStartupService : IStartupService
                 // Groups are migrated in the fixed order active, away, session locked, power off,
                 // which fixes the order of the resulting change ids.
                 foreach (SourceGroup sourceGroup in wellKnownComputerUsageKeys.Select(x => sourceComputerUsageGroupsById.Values.First(g => g.Key == x))) {
-                    MigrateComputerUsageActivitiesCommand.MigrateComputerUsageActivity(sourceChangeLogSchemaName, changeLogSchema, sourceGroup.GroupId, documentIdentitifierMappings, activityIdentitifierMappings, documentKeysByFolderId, sourceComputerUsageGroupsById, activitySourceFoldersById, migratedChangeLogs, colorIdentitifierMappings, ref destinationRandomSequence, ref nextActiveChangeLogId);
+                    MigrateComputerUsageActivitiesCommand.MigrateComputerUsageActivity(sourceChangeLogSchemaName, changeLogSchema, sourceGroup.GroupId, folderRemapping, groupRemapping, labelsList, sourceComputerUsageGroupsById, activitySourceFoldersById, migratedChangeLogs, groupKeyRemapping, ref destinationRandomSequence, ref nextActiveChangeLogId);
                 }
                 return migratedChangeLogs.ToArray();
             }
@@ -143,12 +143,12 @@ internal partial class MigrationStartupService : IStartupService
     /// <summary>
     /// The sequence and counter are copies here, so the caller does not see how far they advanced.
     /// </summary>
-    private Change[] BuildFolderChanges(string sourceChangeLogSchemaName, int sourceTimelineId, Dictionary<int, int> colorIdentitifierMappings, RandomSequence destinationRandomSequence, int nextTimesheetsChangeLogId, CancellationToken cancellationToken)
+    private Change[] BuildFolderChanges(string sourceChangeLogSchemaName, int sourceTimelineId, Dictionary<int, int> folderColors, RandomSequence destinationRandomSequence, int nextTimesheetsChangeLogId, CancellationToken cancellationToken)
     {
         using (Logger.CreateScope(StringResourceLoader.LookupString(13289), null))
         {
             var sourceTimesheetCategories = sourceReader.GetFolders(sourceTimelineId, cancellationToken).ToArray();
-            int[] sourceTimesheetCategoryIds = sourceTimesheetCategories.Select(x => x.FolderId).Distinct().Where(x => colorIdentitifierMappings.ContainsKey(x)).ToArray();
+            int[] sourceTimesheetCategoryIds = sourceTimesheetCategories.Select(x => x.FolderId).Distinct().Where(x => folderColors.ContainsKey(x)).ToArray();
             // When no category has a color mapping, no changes are returned even though categories
             // exist.
             if (!sourceTimesheetCategoryIds.Any())
@@ -159,7 +159,7 @@ internal partial class MigrationStartupService : IStartupService
             {
                 // Every category is offered, but the lookup passed in holds only categories with a
                 // color mapping; it is rebuilt on each pass with the same contents.
-                TryAddFolderChange(sourceChangeLogSchemaName, sourceTimesheetCategory.FolderId, colorIdentitifierMappings, sourceTimesheetCategories.Where(x => sourceTimesheetCategoryIds.Contains(x.FolderId)).ToDictionary(x => x.FolderId), migratedChangeLogs, ref destinationRandomSequence, ref nextTimesheetsChangeLogId);
+                TryAddFolderChange(sourceChangeLogSchemaName, sourceTimesheetCategory.FolderId, folderColors, sourceTimesheetCategories.Where(x => sourceTimesheetCategoryIds.Contains(x.FolderId)).ToDictionary(x => x.FolderId), migratedChangeLogs, ref destinationRandomSequence, ref nextTimesheetsChangeLogId);
             }
 
             return migratedChangeLogs.ToArray();
