@@ -29,9 +29,7 @@ internal partial class MigrationStartupService : IStartupService
         {
             Logger.Info(StringResourceLoader.LookupString(12680));
             var quickBooksSettings = QuickBooksSettingsBuilder.BuildSettings(sourceReader, ct);
-            // Casting to object makes this a reference null check, bypassing any overloaded
-            // equality operator on the settings type.
-            if ((object)quickBooksSettings == null)
+            if (quickBooksSettings == null)
                 return;
             await quickBooksSettingsStorage.SaveAsync(quickBooksSettings, ct).ConfigureAwait(false);
         }
