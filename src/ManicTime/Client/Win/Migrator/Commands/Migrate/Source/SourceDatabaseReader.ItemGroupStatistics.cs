@@ -408,7 +408,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source
 
                         CacheRows = i[SourceDbGroupStatisticsGroup.COLUMN_CACHEDROWCOUNT].To<int>(),
                         CachedGroupItemCount = i[SourceDbGroupStatisticsGroup.COLUMN_CACHEDGROUPITEMCOUNT].To<int>(),
-                        GroupItemCacheActive = i[SourceDbGroupStatisticsGroup.COLUMN_APPEARSINACTIVEGROUPING].To<int>()
+                        AppearsInActiveGrouping = i[SourceDbGroupStatisticsGroup.COLUMN_APPEARSINACTIVEGROUPING].To<int>()
                     };
                 }
             }

@@ -52,7 +52,7 @@ namespace ManicTime.Client.Win.Migrator.Commands.Migrate.Source.Statistics
 
         public int CachedGroupItemCount { get; set; }
 
-        public int GroupItemCacheActive { get; set; }
+        public int AppearsInActiveGrouping { get; set; }
 
         public DateTime StartTime { get; set; }
 
